@@ -10,7 +10,8 @@ using UnityEngine.SceneManagement;
 
 static class Program
 {
-    static readonly Dictionary<UILabel, string> labels = new Dictionary<UILabel, string>();
+    static readonly Dictionary<Component, string> texts = new Dictionary<Component, string>();
+    static readonly Dictionary<UIProgressBar, float> bars = new Dictionary<UIProgressBar, float>();
     static string panels = "";
     static int logged;
 
@@ -52,14 +53,20 @@ static class Program
         string open = string.Join(", ", OpenPanels());
         if (open != panels) Console.WriteLine("  panels: " + (open == "" ? "(none)" : open));
         panels = open;
-        foreach (UILabel label in Engine.Objects.SelectMany(o => o.GetComponentsInChildren<UILabel>(true)).Distinct())
+        foreach (Component text in Engine.Objects.SelectMany(o => o.GetComponentsInChildren<Component>(true)).Where(c => c is UILabel || c is TextMesh).Distinct())
         {
-            string old;
-            if (!labels.TryGetValue(label, out old) || old != label.text)
+            string old, now = text is UILabel ? ((UILabel)text).text : ((TextMesh)text).text;
+            if (!texts.TryGetValue(text, out old) || old != now)
             {
-                if (label.gameObject.activeInHierarchy && !string.IsNullOrEmpty(label.text)) Console.WriteLine("  label " + label.name + ": " + label.text);
-                labels[label] = label.text;
+                if (text.gameObject.activeInHierarchy && !string.IsNullOrEmpty(now)) Console.WriteLine("  label " + text.name + ": " + now.Replace("\n", " "));
+                texts[text] = now;
             }
+        }
+        foreach (UIProgressBar bar in Engine.Objects.SelectMany(o => o.GetComponentsInChildren<UIProgressBar>()).Distinct())
+        {
+            float old;
+            if (!bars.TryGetValue(bar, out old) || old != bar.value) Console.WriteLine("  bar " + bar.name + ": " + bar.value.ToString("0.00"));
+            bars[bar] = bar.value;
         }
         foreach (GUI.Drawing d in GUI.Drawn) Console.WriteLine("  drawn: " + d.text);
         foreach (string l in Engine.Log.Skip(logged)) Console.WriteLine("  log: " + l);

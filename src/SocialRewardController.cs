@@ -99,10 +99,10 @@ public class SocialRewardController : MonoBehaviour
 	/// The handler removes itself so the dialog appears once per click.
 	/// </summary>
 	private void onPlayerReturnedFromSocialNetwork() {
-		var translations = TranslationsManager.Instance;
-		var dialog = Dialog.Create(translations.GetTranslationWithFullId("TEXTOS/SOCIAL_REWARD_TITLE"),
-			translations.GetTranslationWithFullId("TEXTOS/SOCIAL_REWARD_THANKS"),
-			translations.GetTranslationWithFullId("TEXTOS/SOCIAL_REWARD_CLAIM_BUTTON"),
+		var translations = I2.Loc.LocalizationManager.Sources[0];
+		var dialog = Dialog.Create(translations.GetTermTranslation("TEXTOS/SOCIAL_REWARD_TITLE"),
+			translations.GetTermTranslation("TEXTOS/SOCIAL_REWARD_THANKS"),
+			translations.GetTermTranslation("TEXTOS/SOCIAL_REWARD_CLAIM_BUTTON"),
 			string.Empty);
 
 		dialog.OnComplete += onSocialRewardClaimed;

@@ -34,7 +34,7 @@ namespace AlleTro
         static readonly HashSet<string> purchased = new HashSet<string>();
 
         public static bool IsConnected { get; private set; }
-        public static bool IsStoreLoaded { get; private set; }
+        public static bool IsStoreLoaded { get { return false; } }
         public static bool IsPlayerConnected { get { return false; } }
 
         // Stand-in only: a test's own call marks a product as owned in the store (or not).
@@ -72,13 +72,14 @@ namespace AlleTro
         public static void loadCurrentPlayerScore(string leaderboardId) { Debug.Log("Bridge: score not loaded, player not signed in"); }
         public static void reportScore(int score, string leaderboardId) { Debug.Log("Bridge: score not reported, player not signed in: " + score); }
 
-        // Store: it connects and loads, but knows no price and every purchase ends cancelled by the user.
+        // Store: billing connects and owned products are known, but no product's details (prices) ever load,
+        // and every purchase ends cancelled by the user.
         public static void addProduct(string productId) { Debug.Log("Bridge: product " + productId); }
         public static void SubscribeInAppPurchases() { Debug.Log("Bridge: in-app purchases subscribed"); }
 
         public static void loadStore()
         {
-            IsConnected = IsStoreLoaded = true;
+            IsConnected = true;
             if (PassOn("ON_BILLING_SETUP_FINISHED", "true") && OnBillingConnected != null) OnBillingConnected(true);
         }
 

@@ -18,7 +18,13 @@ public abstract class UIRect : MonoBehaviour
 
     public UIRect parent
     {
-        get { return transform.parent == null ? null : transform.parent.GetComponentInParent<UIRect>(); }
+        get
+        {
+            Transform p = transform.parent;
+            if (p == null) return null;
+            // A blank placeholder's parent answers as a blank widget.
+            return p.GetComponentInParent<UIRect>() ?? (p.gameObject.placeholder ? p.GetComponent<UIWidget>() : null);
+        }
     }
 }
 

@@ -86,7 +86,7 @@ namespace UnityEngine
         public bool activeSelf { get { return active; } }
         public bool activeInHierarchy
         {
-            get { return active && (transform.parent == null || transform.parentTransform == null || transform.parent.gameObject.activeInHierarchy); }
+            get { return active && (transform.parentTransform == null || transform.parentTransform.gameObject.activeInHierarchy); }
         }
         public bool CompareTag(string t) { return tag == t; }
 

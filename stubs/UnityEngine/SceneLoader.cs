@@ -183,7 +183,10 @@ namespace UnityEngine
             if (type.IsArray || (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)))
             {
                 Type element = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
-                object[] items = v.EnumerateArray().Select((e, i) => Convert(e, element, name + i, depth)).ToArray();
+                // A number stands for that many blank elements: placeholders, or new serializable objects.
+                IEnumerable<JsonElement> list = v.ValueKind == JsonValueKind.Number
+                    ? Enumerable.Repeat(JsonDocument.Parse("{}").RootElement, v.GetInt32()) : v.EnumerateArray();
+                object[] items = list.Select((e, i) => Convert(e, element, name + i, depth)).ToArray();
                 Array array = Array.CreateInstance(element, items.Length);
                 Array.Copy(items, array, items.Length);
                 return type.IsArray ? array : Activator.CreateInstance(type, array);

@@ -1,0 +1,138 @@
+// The level patterns: loads the patterns that the Inspector lists (the loading screen shows its
+// percent) and, during a run, lays their items ahead of the player, by lane, one pattern after
+// the other in list order.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class PatternSystem : MonoBehaviour
+{
+    public const char Coin = 'C', Buck = 'B', Obstacle = 'O', Sprint = 'N', Magnet = 'M', Multiply = 'X', CoinMultiply = 'D', Box = 'K';
+
+    // One string a row, one character a lane from the left, '.' for an empty spot; rows run along +z.
+    [Serializable]
+    public class Pattern
+    {
+        public string name;
+        public int themeId;
+        public string[] rows;
+    }
+
+    // An item on the road (gameObject set), or a spot of a loaded pattern (z = offset from its start).
+    public class Item
+    {
+        public GameObject gameObject;
+        public int lane;
+        public char kind;
+        public float z;
+    }
+
+    public static PatternSystem instance;
+    public static PatternSystem Instance { get { return instance; } }
+
+    public Pattern[] patterns;
+    public float rowSpacing = 6f;
+    public float firstRowDistance = 30f;
+    public float layDistance = 90f;
+
+    public readonly List<Item> items = new List<Item>();
+
+    private readonly List<List<Item>> layouts = new List<List<Item>>();
+    private float loadingPercent;
+    private bool loadingComplete;
+    private float nextRowZ;
+    private int currentItemPattern = -1;
+
+    public int CurrentItemPatternIndex { get { return currentItemPattern; } }
+    public int CurrentThemeId { get { return currentItemPattern < 0 ? 0 : patterns[currentItemPattern].themeId; } }
+
+    void Awake()
+    {
+        instance = this;
+    }
+
+    void Start()
+    {
+        StartCoroutine(Load());
+    }
+
+    // One pattern a frame: its rows become the list of spots to lay.
+    private IEnumerator Load()
+    {
+        for (int i = 0; i < patterns.Length; i++)
+        {
+            List<Item> layout = new List<Item>();
+            string[] rows = patterns[i].rows;
+            for (int r = 0; r < rows.Length; r++)
+            {
+                for (int l = 0; l < rows[r].Length; l++)
+                {
+                    if (rows[r][l] != '.')
+                        layout.Add(new Item { lane = l, kind = rows[r][l], z = r * rowSpacing });
+                }
+            }
+            layouts.Add(layout);
+            loadingPercent = (i + 1) * 100f / patterns.Length;
+            yield return null;
+        }
+        loadingPercent = 100;
+        loadingComplete = true;
+    }
+
+    public bool GetLoadingComplete()
+    {
+        return loadingComplete;
+    }
+
+    public float GetLoadingPercent()
+    {
+        return loadingPercent;
+    }
+
+    void Update()
+    {
+        Controller player = GameController.instace.GetPlayerController();
+        if (player == null || layouts.Count == 0)
+            return;
+        float z = player.transform.position.z;
+        while (nextRowZ < z + layDistance)
+            LayPattern();
+        for (int i = items.Count - 1; i >= 0; i--)
+        {
+            if (items[i].gameObject.transform.position.z < z - 5)
+                Take(items[i]);
+        }
+    }
+
+    // Patterns follow one another one empty row apart.
+    private void LayPattern()
+    {
+        currentItemPattern = (currentItemPattern + 1) % layouts.Count;
+        GameController gc = GameController.instace;
+        foreach (Item spot in layouts[currentItemPattern])
+        {
+            GameObject go = new GameObject("Item" + spot.kind);
+            go.transform.position = new Vector3(gc.GetLeftLaneX() + spot.lane * gc.GetSizeLaneX(), 0, nextRowZ + spot.z);
+            items.Add(new Item { gameObject = go, lane = spot.lane, kind = spot.kind });
+        }
+        nextRowZ += (patterns[currentItemPattern].rows.Length + 1) * rowSpacing;
+    }
+
+    // A picked or passed item leaves the road.
+    public void Take(Item item)
+    {
+        items.Remove(item);
+        Destroy(item.gameObject);
+    }
+
+    // Clears the road; the next items start firstRowDistance ahead of fromZ, with the first pattern.
+    public void ResetItems(float fromZ)
+    {
+        foreach (Item item in items)
+            Destroy(item.gameObject);
+        items.Clear();
+        nextRowZ = fromZ + firstRowDistance;
+        currentItemPattern = -1;
+    }
+}
