@@ -16,13 +16,18 @@ public class MenuGameplayMissionUpdater : MonoBehaviour
 
 	private string progressText;
 
+	// Read in Awake, as OnEnable runs before Start and already uses it.
+	void Awake ()
+	{
+		// Only the first localization source is used; the term is a format string with a {0} slot
+		// for the amount.
+		progressText = LocalizationManager.Sources[0].GetTermTranslation("TEXTOS/MISSION_PROGRESS");
+	}
+
 	void Start ()
 	{
 		Missions.Instance.OnMissionCompleted += OnMissionFinished;
 		Missions.Instance.OnMissionGroupCompleted += OnMissionGroupFinished;
-		// Only the first localization source is used; the term is a format string with a {0} slot
-		// for the amount.
-		progressText = LocalizationManager.Sources[0].GetTermTranslation("TEXTOS/MISSION_PROGRESS");
 	}
 
 	void OnEnable ()

@@ -128,7 +128,7 @@ namespace UnityEngine
             if (methods.TryGetValue(key, out m)) return m;
             for (Type t = type; t != null && m == null; t = t.BaseType)
                 m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                    .Where(x => x.Name == name && x.GetParameters().Length <= 1 && !x.IsGenericMethod)
+                    .Where(x => x.Name == name && x.GetParameters().Skip(1).All(a => a.IsOptional) && !x.IsGenericMethod)
                     .OrderBy(x => x.GetParameters().Length).FirstOrDefault();
             methods[key] = m;
             return m;
@@ -139,7 +139,8 @@ namespace UnityEngine
         {
             MethodInfo m = FindMethod(b.GetType(), name);
             if (m == null) { Debug.LogError("Method " + name + " not found on " + b.GetType().Name); return null; }
-            object[] args = m.GetParameters().Length == 0 ? null : new[] { ConvertArg(value, m.GetParameters()[0].ParameterType) };
+            ParameterInfo[] ps = m.GetParameters();
+            object[] args = ps.Length == 0 ? null : ps.Select((p, i) => i == 0 ? ConvertArg(value, p.ParameterType) : p.DefaultValue).ToArray();
             callDepth++;
             try { return m.Invoke(b, args); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException); return null; }

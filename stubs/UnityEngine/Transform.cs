@@ -81,6 +81,12 @@ namespace UnityEngine
                 Transform found = null;
                 foreach (Transform c in t.children)
                     if (c.name == part && !c.destroyed) { found = c; break; }
+                // A blank placeholder supplies the child the code asks for.
+                if (found == null && t.go.placeholder)
+                {
+                    found = Engine.Placeholder(part).transform;
+                    found.SetParent(t, false);
+                }
                 if (found == null) return null;
                 t = found;
             }
