@@ -187,6 +187,15 @@ public class Controller : MonoBehaviour
             case PatternSystem.Box:
                 gc.magicBoxCount++;
                 break;
+            case PatternSystem.Symbol1:
+            case PatternSystem.Symbol2:
+            case PatternSystem.Symbol3:
+            case PatternSystem.Symbol4:
+                DailyMission.instance.OnSymbolCollected(kind - PatternSystem.Symbol1);
+                break;
+            case PatternSystem.Collect:
+                CollectMission.instance.OnItemCollected();
+                break;
         }
         if (fx)
             fx.EnableItem(pos);

@@ -1,8 +1,8 @@
 using UnityEngine;
 
-// Handlers of the game's own buttons and app events: play from the menu, sound on/off, pause in a
-// race, suspend and resume when the app leaves and comes back, and save me (paid with bucks, or
-// after a video).
+// Handlers of the game's own buttons and app events: play from the menu, sound on/off, buy a box,
+// pause in a race, suspend and resume when the app leaves and comes back, and save me (paid with
+// bucks, or after a video).
 public class GUICallbacks : MonoBehaviour
 {
     public static GUICallbacks instance;
@@ -25,6 +25,15 @@ public class GUICallbacks : MonoBehaviour
     {
         GameData.SaveSound(!GameData.LoadSound());
         GUIController.instance.UpdateSoundBtt();
+    }
+
+    /// <summary>
+    /// The box page's buy button: a paid box opens at once.
+    /// </summary>
+    public void OnClickBuyBox()
+    {
+        if (ShopCharacter.instance.BuyBox())
+            GUIController.instance.OpenPanelReward(GUIController.RewardType.Box);
     }
 
     /// <summary>

@@ -209,13 +209,13 @@ public partial class GUIController : MonoBehaviour {
                     break;
                 case ShopCharacter.BoxItem.Car:
                     ShopCharacter car = GameObject.Find("ShopCharacter").GetComponent<ShopCharacter>();
-                    Bridge.logEventGoogleAnalytics("Safe", openFrom1, "Car_"+car.players[reward.amount]);
+                    Bridge.logEventGoogleAnalytics("Safe", openFrom1, "Car_"+car.players[reward.amount].analyticsId);
                     boxCar[reward.amount].SetActive(true);
                     textBoxItem.text = Missions.instance.GetLanguageSource().GetTermTranslation("TEXTOS/TEXTO_116");
                     break;
                 case ShopCharacter.BoxItem.Skin:
                     ShopCharacter skin = GameObject.Find("ShopCharacter").GetComponent<ShopCharacter>();
-                    Bridge.logEventGoogleAnalytics("Safe", openFrom1, "Skin_"+skin.skins[reward.amount]);
+                    Bridge.logEventGoogleAnalytics("Safe", openFrom1, "Skin_"+skin.skins[reward.amount].analyticsId);
                     boxSkin[reward.amount].SetActive(true);
                     textBoxItem.text = Missions.instance.GetLanguageSource().GetTermTranslation("TEXTOS/TEXTO_117");
                     break;

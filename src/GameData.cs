@@ -18,12 +18,13 @@ public static class GameData
             Missions.instance.SaveAttributes();
     }
 
-    // First use lasts until the tutorial has been played: the first call after that ends it.
+    // First use lasts until loading is over with no tutorial to play (the first main menu): the
+    // first call after that ends it, so the first start still counts as first use.
     public static bool IsFirstLoad() { return !GetBool("FirstUseDone", false); }
 
     public static void DisableFirstTimeUseBehaviourIfNecessary()
     {
-        if (IsFirstLoad() && !LoadTutorial())
+        if (IsFirstLoad() && !LoadTutorial() && PatternSystem.instance != null && PatternSystem.instance.GetLoadingComplete())
         {
             SetBool("FirstUseDone", true);
             SaveToDisk();

@@ -33,7 +33,6 @@ public class Missions : MonoBehaviour
 
     int missionGroup, missionGroupRace;
     float[] progress;
-    bool racing;
     float lastDistance;
     int lastCoin, lastBill;
 
@@ -55,25 +54,30 @@ public class Missions : MonoBehaviour
         GameController.instace.OnGameFinished += OnRaceFinished;
     }
 
+    // a race runs from its start to the game over, or until it is left (Home, restart)
+    static bool Racing { get { return GameAttribute.gameAttribute.isPlaying; } }
+
     void Update()
     {
-        if (racing)
-        {
-            GameAttribute race = GameAttribute.gameAttribute;
-            Count("RUN_DISTANCE", race.distance - lastDistance);
-            Count("COLLECT_COINS", race.coin - lastCoin);
-            Count("COLLECT_BILLS", race.bill - lastBill);
-            lastDistance = race.distance;
-            lastCoin = race.coin;
-            lastBill = race.bill;
-        }
+        if (Racing)
+            CountRace();
         // a mission skipped for coins (ShopCharacter.BuyMission) may have closed the group
         CheckGroup();
     }
 
+    void CountRace()
+    {
+        GameAttribute race = GameAttribute.gameAttribute;
+        Count("RUN_DISTANCE", race.distance - lastDistance);
+        Count("COLLECT_COINS", race.coin - lastCoin);
+        Count("COLLECT_BILLS", race.bill - lastBill);
+        lastDistance = race.distance;
+        lastCoin = race.coin;
+        lastBill = race.bill;
+    }
+
     void OnRaceStarted()
     {
-        racing = true;
         missionGroupRace = missionGroup;
         GameAttribute race = GameAttribute.gameAttribute;
         lastDistance = race.distance;
@@ -86,8 +90,7 @@ public class Missions : MonoBehaviour
 
     void OnRaceFinished()
     {
-        Update();
-        racing = false;
+        CountRace();
         Count("PLAY_RACES", 1);
         SaveAttributes();
     }
@@ -123,7 +126,7 @@ public class Missions : MonoBehaviour
                 GameData.SaveMissionDone(i, true);
                 if (OnMissionCompleted != null)
                     OnMissionCompleted(i);
-                if (racing)
+                if (Racing)
                     GUIController.instance.ShowRewardHud(false, true, false);
             }
         }
@@ -140,7 +143,7 @@ public class Missions : MonoBehaviour
             SaveAttributes();
             if (OnMissionGroupCompleted != null)
                 OnMissionGroupCompleted();
-            if (!racing && GUIController.instance.IsPanelMissionGP())
+            if (!Racing && GUIController.instance.IsPanelMissionGP())
                 GUIController.instance.StartCoroutine(GUIController.instance.ChangeMissionGroup());
         }
     }

@@ -1,6 +1,6 @@
 // The level patterns: loads the patterns that the Inspector lists (the loading screen shows its
 // percent) and, during a run, lays their items ahead of the player, by lane, one pattern after
-// the other in list order.
+// the other in list order, each beside a piece of roadside scenery from the pool.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -9,6 +9,8 @@ using UnityEngine;
 public class PatternSystem : MonoBehaviour
 {
     public const char Coin = 'C', Buck = 'B', Obstacle = 'O', Sprint = 'N', Magnet = 'M', Multiply = 'X', CoinMultiply = 'D', Box = 'K';
+    // the daily mission's four symbols and the collect missions' item
+    public const char Symbol1 = '1', Symbol2 = '2', Symbol3 = '3', Symbol4 = '4', Collect = 'T';
 
     // One string a row, one character a lane from the left, '.' for an empty spot; rows run along +z.
     [Serializable]
@@ -32,6 +34,7 @@ public class PatternSystem : MonoBehaviour
     public static PatternSystem Instance { get { return instance; } }
 
     public Pattern[] patterns;
+    public Pull scenery;
     public float rowSpacing = 6f;
     public float firstRowDistance = 30f;
     public float layDistance = 90f;
@@ -39,6 +42,7 @@ public class PatternSystem : MonoBehaviour
     public readonly List<Item> items = new List<Item>();
 
     private readonly List<List<Item>> layouts = new List<List<Item>>();
+    private readonly List<GameObject> pieces = new List<GameObject>();
     private float loadingPercent;
     private bool loadingComplete;
     private float nextRowZ;
@@ -92,8 +96,21 @@ public class PatternSystem : MonoBehaviour
 
     void Update()
     {
+        // A piece that the pool took back stops its traffic.
+        for (int i = pieces.Count - 1; i >= 0; i--)
+        {
+            if (!pieces[i].activeSelf)
+            {
+                foreach (TunnelObj t in pieces[i].GetComponentsInChildren<TunnelObj>(true))
+                    t.Disable();
+                foreach (TunnelObj2 t in pieces[i].GetComponentsInChildren<TunnelObj2>(true))
+                    t.Disable();
+                pieces.RemoveAt(i);
+            }
+        }
         Controller player = GameController.instace.GetPlayerController();
-        if (player == null || layouts.Count == 0)
+        // Nothing is laid during the intro: the pool takes its pieces back when the race starts.
+        if (player == null || !GameAttribute.gameAttribute.isPlaying || layouts.Count == 0)
             return;
         float z = player.transform.position.z;
         while (nextRowZ < z + layDistance)
@@ -116,6 +133,14 @@ public class PatternSystem : MonoBehaviour
             go.transform.position = new Vector3(gc.GetLeftLaneX() + spot.lane * gc.GetSizeLaneX(), 0, nextRowZ + spot.z);
             items.Add(new Item { gameObject = go, lane = spot.lane, kind = spot.kind });
         }
+        GameObject piece = scenery.GetAvailableObject();
+        piece.transform.position = new Vector3(0, 0, nextRowZ);
+        piece.SetActive(true);
+        foreach (TunnelObj t in piece.GetComponentsInChildren<TunnelObj>())
+            t.Enable();
+        foreach (TunnelObj2 t in piece.GetComponentsInChildren<TunnelObj2>())
+            t.Enable();
+        pieces.Add(piece);
         nextRowZ += (patterns[currentItemPattern].rows.Length + 1) * rowSpacing;
     }
 

@@ -43,6 +43,6 @@ public class TunnelObj2 : MonoBehaviour {
     public void Disable()
     {
         this.isEnabled = false;
-        this.model.SetActive(true);
+        this.model.SetActive(false);
     }
 }

@@ -77,10 +77,30 @@ namespace AlleTro
         public static void addProduct(string productId) { Debug.Log("Bridge: product " + productId); }
         public static void SubscribeInAppPurchases() { Debug.Log("Bridge: in-app purchases subscribed"); }
 
+        // The set-up answers on a later frame, as the phone's store does (not inside the caller's Awake).
         public static void loadStore()
         {
             IsConnected = true;
+            Later(BillingSetUpFinished);
+        }
+
+        static void BillingSetUpFinished()
+        {
             if (PassOn("ON_BILLING_SETUP_FINISHED", "true") && OnBillingConnected != null) OnBillingConnected(true);
+        }
+
+        static Answers answers;
+        static void Later(Action answer)
+        {
+            if (answers == null) answers = new GameObject("AlleTro.Bridge").AddComponent<Answers>();
+            answers.pending.Add(answer);
+        }
+
+        // The native side's messages to the game: delivered in the next Update.
+        class Answers : MonoBehaviour
+        {
+            internal readonly List<Action> pending = new List<Action>();
+            void Update() { Action[] now = pending.ToArray(); pending.Clear(); foreach (Action a in now) a(); }
         }
 
         public static void RetrieveProducDetails()

@@ -3,9 +3,18 @@
 using System.Collections.Generic;
 using UnityEngine;
 
+[System.Serializable]
 public class EventDelegate
 {
     public delegate void Callback();
+    // as the inspector sets it: a method of a scene object's script, called by name
+    public MonoBehaviour target;
+    public string methodName;
+    Callback callback;
+
+    public EventDelegate() { }
+    public EventDelegate(Callback call) { callback = call; }
+    public void Execute() { if (callback != null) callback(); else if (target != null) target.SendMessage(methodName); }
 }
 
 public abstract class UITweener : MonoBehaviour
@@ -14,11 +23,11 @@ public abstract class UITweener : MonoBehaviour
     public bool ignoreTimeScale = true;
     float factor;
     int direction = 1;
-    readonly List<EventDelegate.Callback> onFinished = new List<EventDelegate.Callback>();
+    public List<EventDelegate> onFinished = new List<EventDelegate>();
 
     public float tweenFactor { get { return factor; } }
 
-    public void AddOnFinished(EventDelegate.Callback callback) { onFinished.Add(callback); }
+    public void AddOnFinished(EventDelegate.Callback callback) { onFinished.Add(new EventDelegate(callback)); }
     public void PlayForward() { Play(true); }
     public void PlayReverse() { Play(false); }
     public void Play(bool forward)
@@ -41,7 +50,7 @@ public abstract class UITweener : MonoBehaviour
         if ((direction > 0 && factor >= 1f) || (direction < 0 && factor <= 0f))
         {
             enabled = false;
-            foreach (EventDelegate.Callback callback in onFinished.ToArray()) callback();
+            foreach (EventDelegate callback in onFinished.ToArray()) callback.Execute();
         }
     }
 

@@ -40,6 +40,7 @@ namespace UnityEngine
             Log.Clear(); Errors.Clear(); GUI.Drawn.Clear();
             Input.Reset();
             PlayerPrefs.Unload();
+            Application.ResetQuit();
         }
 
         internal static void ClearScene()

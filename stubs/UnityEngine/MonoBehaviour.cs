@@ -59,6 +59,7 @@ namespace UnityEngine
         internal object wait;
         internal float resumeTime;
         internal bool done;
+        int advancedFrame = -1;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
         {
@@ -71,6 +72,8 @@ namespace UnityEngine
         /// <summary>Whether it may go on at this point of the frame.</summary>
         internal bool Ready(string phase)
         {
+            // Once advanced in a frame, only the end of that frame may resume it again.
+            if (advancedFrame == Time.frameCount && !(wait is WaitForEndOfFrame)) return false;
             if (wait is WaitForFixedUpdate) return phase == "fixed";
             if (wait is WaitForEndOfFrame) return phase == "end";
             if (phase != "update") return false;
@@ -82,6 +85,7 @@ namespace UnityEngine
 
         internal void Advance()
         {
+            advancedFrame = Time.frameCount;
             while (!done)
             {
                 IEnumerator top = stack.Peek();

@@ -154,7 +154,7 @@ namespace UnityEngine
         public T GetComponentInChildren<T>()
         {
             T[] all = GetComponentsInChildren<T>(false);
-            return all.Length > 0 ? all[0] : default(T);
+            return all.Length > 0 ? all[0] : placeholder ? GetComponent<T>() : default(T);
         }
 
         public T GetComponentInParent<T>()
@@ -162,7 +162,7 @@ namespace UnityEngine
             for (Transform t = transform; t != null; t = t.parentTransform)
                 foreach (Component c in t.gameObject.components)
                     if (c is T && !c.destroyed) return (T)(object)c;
-            return default(T);
+            return placeholder ? GetComponent<T>() : default(T);
         }
 
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }

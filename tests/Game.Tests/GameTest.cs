@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -9,12 +12,30 @@ using Xunit;
 /// <summary>Each test starts from a fresh saved-data folder and an empty scene (the game keeps singletons in statics).</summary>
 public abstract class GameTest : IDisposable
 {
+    static Dictionary<FieldInfo, object> startValues;
+
     protected GameTest()
     {
+        RestoreStatics();
         Environment.SetEnvironmentVariable("GAME_QUIET", "1");
         Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N")));
         Screen.width = 1080; Screen.height = 1920;
         Engine.Reset();
+    }
+
+    /// <summary>
+    /// Each test is a new start of the app: the game's and the native bridge's static fields go back to
+    /// the values they had before the first test, and the bridge's kept lists are emptied.
+    /// </summary>
+    static void RestoreStatics()
+    {
+        const BindingFlags all = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+        IEnumerable<FieldInfo> fields = typeof(GameController).Assembly.GetTypes().Concat(typeof(AlleTro.Bridge).Assembly.GetTypes().Where(t => t.Namespace == "AlleTro"))
+            .Where(t => !t.ContainsGenericParameters && !t.Name.StartsWith("<")).SelectMany(t => t.GetFields(all)).Where(f => !f.IsLiteral);
+        if (startValues == null) startValues = fields.Where(f => !f.IsInitOnly).ToDictionary(f => f, f => f.GetValue(null));
+        foreach (KeyValuePair<FieldInfo, object> start in startValues) start.Key.SetValue(null, start.Value);
+        foreach (FieldInfo f in fields.Where(f => f.IsInitOnly && f.DeclaringType.Namespace == "AlleTro" && !f.FieldType.IsArray))
+            f.FieldType.GetMethod("Clear").Invoke(f.GetValue(null), null);
     }
 
     public virtual void Dispose() { Assert.Empty(Engine.Errors); }
