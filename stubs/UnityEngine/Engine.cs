@@ -31,7 +31,7 @@ namespace UnityEngine
         /// <summary>The scene's objects, in creation order.</summary>
         public static IEnumerable<GameObject> Objects { get { return objects.Where(o => !o.destroyed).ToArray(); } }
 
-        /// <summary>Clears the scene, time, input and the loaded PlayerPrefs (read again from persistentDataPath).</summary>
+        /// <summary>Clears the scene, time, input and the loaded PlayerPrefs (read again from persistentDataPath), and seeds Random.</summary>
         public static void Reset()
         {
             ClearScene();
@@ -41,6 +41,7 @@ namespace UnityEngine
             Input.Reset();
             PlayerPrefs.Unload();
             Application.ResetQuit();
+            Random.InitState(0);
         }
 
         internal static void ClearScene()

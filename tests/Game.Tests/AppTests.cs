@@ -7,12 +7,6 @@ using Xunit;
 /// <summary>The app's SDK start-up, store results, ads, life cycle, back key and version check (JOBS.md A1-A13).</summary>
 public class AppTests : GameTest
 {
-    internal static void Tap(string obj, string method)
-    {
-        GameObject.Find(obj).SendMessage(method);
-        Engine.Frame();
-    }
-
     static void FrameUntil(System.Func<bool> done)
     {
         for (int i = 0; i < 900 && !done(); i++) Engine.Frame();
@@ -44,10 +38,10 @@ public class AppTests : GameTest
         Assert.Contains("Bridge: product skin_boss", Engine.Log);
         Assert.Contains("Bridge: product coins_5000", Engine.Log);
         Engine.Step(3f);
-        Tap("GUI", "OpenPanelPlayer");
-        Tap("GUI", "OpenPanelSkin");
-        Tap("SkinScroll", "Previous");
-        Tap("panelSkin", "BuyCharacter");
+        Click("GUI", "OpenPanelPlayer");
+        Click("GUI", "OpenPanelSkin");
+        Click("SkinScroll", "Previous");
+        Click("panelSkin", "BuyCharacter");
         Assert.Contains("Bridge: ON_PRODUCT_PURCHASED skin_boss cancelled", Engine.Log);
         Assert.False(ShopCharacter.instance.skins[2].isUnLock);
         Assert.False(ShopCharacter.instance.buying);
@@ -64,10 +58,10 @@ public class AppTests : GameTest
         GameData.SaveUsedSaveMe(true);
         LoadMainScene();
         Engine.Step(3f);
-        Tap("Callbacks", "OnClickPlay");
+        Click("Callbacks", "OnClickPlay");
         FrameUntil(GUIController.instance.IsPanelSaveMe);
         Engine.Step(3f);
-        Tap("Callbacks", "OnClickGPSaveMe");
+        Click("Callbacks", "OnClickGPSaveMe");
         Assert.Contains("Bridge: ON_PRODUCT_PURCHASED bucks_50 cancelled", Engine.Log);
         Assert.False(GameData.LoadBuyingNutsFromSaveMe());
         Engine.Step(4f);
@@ -123,7 +117,7 @@ public class AppTests : GameTest
         Assert.Equal(1, Interstitials());
         Engine.Step(1.5f);
         Assert.Equal(2, Interstitials());
-        Tap("GUI", "OpenPanelPlayer");
+        Click("GUI", "OpenPanelPlayer");
         Engine.Step(31f);
         Assert.Equal(2, Interstitials());
     }
@@ -143,7 +137,7 @@ public class AppTests : GameTest
     {
         LoadMainScene();
         Engine.Step(3f);
-        Tap("Callbacks", "OnClickPlay");
+        Click("Callbacks", "OnClickPlay");
         Engine.Step(6f);
         GameData.SaveHighScore(42);
         Engine.RaiseEvent("OnApplicationPause", true);
@@ -178,19 +172,19 @@ public class AppTests : GameTest
     {
         LoadMainScene();
         Engine.Step(3f);
-        Tap("Callbacks", "OnClickPlay");
+        Click("Callbacks", "OnClickPlay");
         Engine.Step(6f);
         Input.PressKey(KeyCode.Escape);
         Engine.Frame();
         Assert.True(GUIController.instance.IsPanelPause());
         Assert.Equal("Do you want to quit the game?", GUIController.instance.dialogMessage.text);
-        Tap("panelDialog", "OnClickNo");
+        Click("panelDialog", "OnClickNo");
         Assert.False(GUIController.instance.IsPanelDialog());
         Assert.True(GUIController.instance.IsPanelPause());
 
         Input.PressKey(KeyCode.Escape);
         Engine.Frame();
-        Tap("panelDialog", "OnClickYes");
+        Click("panelDialog", "OnClickYes");
         Assert.Contains("Application.Quit", Engine.Log);
         Assert.Equal(7, Bridge.Notifications.Count);
     }

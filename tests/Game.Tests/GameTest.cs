@@ -59,4 +59,18 @@ public abstract class GameTest : IDisposable
     }
 
     protected static T Find<T>(string name) { return GameObject.Find(name).GetComponent<T>(); }
+
+    /// <summary>A tap on a button: its message to the named active object, then a frame.</summary>
+    protected static void Click(string obj, string method, object arg = null)
+    {
+        GameObject.Find(obj).SendMessage(method, arg);
+        Engine.Frame();
+    }
+
+    /// <summary>The GUI's panels that the player sees, by field name.</summary>
+    protected static string[] OpenPanels()
+    {
+        return typeof(GUIController).GetFields().Where(f => f.FieldType == typeof(GameObject) && f.Name.StartsWith("panel"))
+            .Where(f => ((GameObject)f.GetValue(GUIController.instance)).activeInHierarchy).Select(f => f.Name).ToArray();
+    }
 }

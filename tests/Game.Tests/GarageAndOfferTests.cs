@@ -17,7 +17,6 @@ public class GarageAndOfferTests : GameTest
         return (T)f.GetValue(o);
     }
 
-    static void Tap(string obj, string method) { AppTests.Tap(obj, method); }
 
     static void ToMenu() { LoadMainScene(); Engine.Step(3f); }
 
@@ -69,23 +68,23 @@ public class GarageAndOfferTests : GameTest
     {
         GameData.SaveCoin(600);
         ToMenu();
-        Tap("GUI", "OpenPanelPlayer");
+        Click("GUI", "OpenPanelPlayer");
         VehicleSelectorOnCircularScroll cars = Find<VehicleSelectorOnCircularScroll>("panelCar");
         BuyButtonGuiReferences buy = Field<BuyButtonGuiReferences>(cars, "buyButtonReferences");
         Assert.True(Field<UIWidget>(cars, "itemSelectedWidget").gameObject.activeSelf);
-        Tap("CarScroll", "Next");
+        Click("CarScroll", "Next");
         Assert.Equal("500", buy.GameCurrencyPriceLabel.text);
         Assert.True(buy.CoinIcon.activeSelf);
         Assert.False(Field<UIWidget>(cars, "itemSelectedWidget").gameObject.activeSelf);
-        Tap("panelCar", "BuyVehicle");
+        Click("panelCar", "BuyVehicle");
         Assert.Equal("100", GUIController.instance.totalCoins[0].text);
         Assert.Equal(1, GameData.LoadSelectPlayer());
         Assert.False(buy.Button.gameObject.activeSelf);
         Assert.True(Field<UIWidget>(cars, "itemSelectedWidget").gameObject.activeSelf);
 
-        Tap("CarScroll", "Next");
+        Click("CarScroll", "Next");
         Assert.True(buy.BuckIcon.activeSelf);
-        Tap("panelCar", "BuyVehicle");
+        Click("panelCar", "BuyVehicle");
         Assert.True(GUIController.instance.IsPanelDialog());
         Assert.False(ShopCharacter.instance.players[2].isUnLock);
     }
@@ -95,13 +94,13 @@ public class GarageAndOfferTests : GameTest
     {
         GameData.SaveUnlockSkin(true, 1);
         ToMenu();
-        Tap("GUI", "OpenPanelPlayer");
-        Tap("GUI", "OpenPanelSkin");
+        Click("GUI", "OpenPanelPlayer");
+        Click("GUI", "OpenPanelSkin");
         SkinSelectorOnCircularScroll skins = Find<SkinSelectorOnCircularScroll>("panelSkin");
         Assert.True(Field<GameObject>(skins, "characterSpotLight").activeSelf);
-        Tap("SkinScroll", "Next");
+        Click("SkinScroll", "Next");
         Assert.True(Field<UIButton>(skins, "selectItemButton").gameObject.activeSelf);
-        Tap("panelSkin", "SelectCharacter");
+        Click("panelSkin", "SelectCharacter");
         Assert.False(Field<UIButton>(skins, "selectItemButton").gameObject.activeSelf);
         Assert.True(Field<UIWidget>(skins, "itemSelectedWidget").gameObject.activeSelf);
         Assert.Equal(1, GameData.LoadSelectSkin());
@@ -112,18 +111,18 @@ public class GarageAndOfferTests : GameTest
     {
         GameData.SaveCoin(300);
         ToMenu();
-        Tap("GUI", "OpenPanelPlayer");
+        Click("GUI", "OpenPanelPlayer");
         UI.UpgradesController upgrades = Find<UI.UpgradesController>("panelCar");
         UISprite[] nitro = Field<UISprite[]>(upgrades, "nitroLevels");
         Assert.Equal(upgrades.unlockedLevelColor, nitro[0].color);
         Assert.Equal(upgrades.lockedLevelColor, nitro[1].color);
         Assert.Equal("250", upgrades.buyNitroUpgradeReferences.GameCurrencyPriceLabel.text);
-        Tap("panelCar", "BuyNitroUpgrade");
+        Click("panelCar", "BuyNitroUpgrade");
         Assert.Equal(upgrades.unlockedLevelColor, nitro[1].color);
         Assert.Equal("500", upgrades.buyNitroUpgradeReferences.GameCurrencyPriceLabel.text);
         Assert.Equal(50, GameData.LoadCoin());
 
-        Tap("panelCar", "BuyNitroUpgrade");
+        Click("panelCar", "BuyNitroUpgrade");
         Assert.Equal(upgrades.lockedLevelColor, nitro[2].color);
         Assert.Equal(50, GameData.LoadCoin());
     }
@@ -133,13 +132,13 @@ public class GarageAndOfferTests : GameTest
     {
         GameData.SaveShieldLevel(5, 0);
         ToMenu();
-        Tap("GUI", "OpenPanelPlayer");
+        Click("GUI", "OpenPanelPlayer");
         UI.UpgradesController upgrades = Find<UI.UpgradesController>("panelCar");
         Assert.Equal("MAX", upgrades.buyShieldUpgradeReferences.RealMoneyPriceLabel.text);
         Assert.False(upgrades.buyShieldUpgradeReferences.Button.isEnabled);
         Engine.Step(1f);
         Assert.Equal(upgrades.upgradesTweener.to, upgrades.upgradesTweener.transform.localPosition);
-        Tap("CarScroll", "Next");
+        Click("CarScroll", "Next");
         Engine.Step(1f);
         Assert.Equal(upgrades.upgradesTweener.from, upgrades.upgradesTweener.transform.localPosition);
     }
@@ -148,7 +147,7 @@ public class GarageAndOfferTests : GameTest
     public void DraggingTurnsTheCarAndLettingGoTurnsItBack()
     {
         ToMenu();
-        Tap("GUI", "OpenPanelPlayer");
+        Click("GUI", "OpenPanelPlayer");
         GameObject panel = GameObject.Find("panelCar");
         CircularScroll scroll = Find<CircularScroll>("CarScroll");
         Transform car = scroll.SelectedObject.transform;
@@ -160,7 +159,7 @@ public class GarageAndOfferTests : GameTest
         panel.SendMessage("OnDrag", new Vector2(-30f, 0f));
         Assert.Equal(start + 30f, car.localEulerAngles.y, 2);
         panel.SendMessage("OnDragEnd");
-        Tap("CarScroll", "Next");
+        Click("CarScroll", "Next");
         Assert.Same(car.gameObject, scroll.SelectedObject);
         Engine.Step(0.5f);
         Assert.True(car.localEulerAngles.y > start + 30f);
@@ -176,24 +175,24 @@ public class GarageAndOfferTests : GameTest
     public void AnOfferBannerOpensAndAnUnpaidBuyGrantsNothing()
     {
         ToMenu();
-        Tap("GUI", "OpenPanelShop");
+        Click("GUI", "OpenPanelShop");
         ShopBannerController banner = Find<ShopBannerController>("CarsBanner");
         GameObject panel = Field<GameObject>(banner, "panel");
         Assert.True(Field<UIButton>(banner, "showBannerButton").gameObject.activeSelf);
-        Tap("CarsBanner", "OnShowBannerButtonClicked");
+        Click("CarsBanner", "OnShowBannerButtonClicked");
         Assert.True(panel.activeSelf);
         Assert.Contains("screen BannerVehicles", Bridge.AnalyticsEvents);
-        Tap("CarsBanner", "OnBuyClicked");
+        Click("CarsBanner", "OnBuyClicked");
         Assert.Contains("Bridge: ON_PRODUCT_PURCHASED " + AppEventHandler.PackShopCarsId + " cancelled", Engine.Log);
         Assert.True(panel.activeSelf);
         Assert.False(ShopCharacter.instance.players[1].isUnLock);
         Assert.False(ShopCharacter.instance.buying);
-        Tap("CarsBanner", "OnCloseBannerButtonClicked");
+        Click("CarsBanner", "OnCloseBannerButtonClicked");
         Engine.Step(1f);
         Assert.False(panel.activeSelf);
 
         OfferController offer = Find<OfferController>("CarsOffer");
-        Tap("CarsOffer", "OnBuyClicked");
+        Click("CarsOffer", "OnBuyClicked");
         Assert.False(Field<GameObject>(offer, "ownedMessage").activeSelf);
         Assert.True(Field<UIButton>(offer, "buyButton").enabled);
     }
@@ -204,7 +203,7 @@ public class GarageAndOfferTests : GameTest
         GameData.SaveUnlockCar(true, 1);
         GameData.SaveUnlockCar(true, 2);
         ToMenu();
-        Tap("GUI", "OpenPanelShop");
+        Click("GUI", "OpenPanelShop");
         Assert.False(Field<UIButton>(Find<ShopBannerController>("CarsBanner"), "showBannerButton").gameObject.activeSelf);
         Assert.True(Field<GameObject>(Find<OfferController>("CarsOffer"), "ownedMessage").activeSelf);
         Assert.False(Field<UIButton>(Find<OfferController>("CarsOffer"), "buyButton").enabled);
@@ -216,7 +215,7 @@ public class GarageAndOfferTests : GameTest
         ToMenu();
         GameData.OnRecordAchieved();
         GameData.OnRecordAchieved();
-        Tap("GUI", "OpenPanelShop");
+        Click("GUI", "OpenPanelShop");
         ShopBannerController popUp = Find<ShopBannerController>("StarterOfferPopUp");
         UILabel timer = Field<UILabel>(Find<TimerOfferController>("StarterOffer"), "timerLabel");
         Assert.True(Field<GameObject>(popUp, "panel").activeSelf);
@@ -228,7 +227,7 @@ public class GarageAndOfferTests : GameTest
     public void WithNoOfferStartedTheStarterOfferStaysHidden()
     {
         ToMenu();
-        Tap("GUI", "OpenPanelShop");
+        Click("GUI", "OpenPanelShop");
         Assert.False(Field<UIButton>(Find<ShopBannerController>("StarterOfferPopUp"), "showBannerButton").gameObject.activeSelf);
         Assert.False(Field<UILabel>(Find<TimerOfferController>("StarterOffer"), "timerLabel").gameObject.activeSelf);
     }
@@ -237,21 +236,21 @@ public class GarageAndOfferTests : GameTest
     public void TheShopShowsTheStarterPackUntilItIsOwnedThenTheBoostPack()
     {
         ToMenu();
-        Tap("GUI", "OpenPanelShop");
+        Click("GUI", "OpenPanelShop");
         ShopBoostBannerController shop = Find<ShopBoostBannerController>("BoostBanner");
         Assert.True(Field<GameObject>(shop, "starterPack").activeSelf);
         Assert.False(Field<GameObject>(shop, "boostPack").activeSelf);
         Assert.Equal("X1000", Field<UILabel>(shop, "starterPackCoinsAmount").text);
         Assert.Equal("X5", Field<UILabel>(shop, "boostPackShieldsAmount").text);
         Assert.Equal("x5", Field<UILabel>(Find<SetPackAmounts>("BoostPackAmounts"), "impulses").text);
-        Tap("BoostBanner", "OnStarterPackClicked");
+        Click("BoostBanner", "OnStarterPackClicked");
         Assert.Contains("Bridge: ON_PRODUCT_PURCHASED " + AppEventHandler.PackStarterShopId + " cancelled", Engine.Log);
         Assert.True(Field<GameObject>(shop, "starterPack").activeSelf);
         Assert.Equal(0, GameData.LoadImpulses());
 
         GameData.SavePackUnlocked("packstarter", true);
-        Tap("GUI", "OpenPanelIni");
-        Tap("GUI", "OpenPanelShop");
+        Click("GUI", "OpenPanelIni");
+        Click("GUI", "OpenPanelShop");
         Assert.False(Field<GameObject>(shop, "starterPack").activeSelf);
         Assert.True(Field<GameObject>(shop, "boostPack").activeSelf);
     }
@@ -263,13 +262,13 @@ public class GarageAndOfferTests : GameTest
         GameObject facebook = GUIController.instance.GetSocialButtons()["Facebook"];
         Assert.True(facebook.activeSelf);
         Assert.Equal("200", GUIController.instance.GetSocialRewardLabels()["Facebook"].text);
-        Tap("SocialReward", "OnClickFacebookButton");
+        Click("SocialReward", "OnClickFacebookButton");
         Assert.Equal("https://www.facebook.com/ExampleStudio", Bridge.OpenedUrls[0]);
         Assert.False(facebook.activeSelf);
         Assert.True(GameData.IsSocialNetworkRewardClaimed("Facebook"));
         LeaveAndComeBack();
         Assert.Equal("Thank you!", GUIController.instance.dialogTitle.text);
-        Tap("panelDialog", "OnClickYes");
+        Click("panelDialog", "OnClickYes");
         Assert.Equal("200", GUIController.instance.totalCoins[0].text);
         LeaveAndComeBack();
         Assert.False(GUIController.instance.IsPanelDialog());
@@ -284,7 +283,7 @@ public class GarageAndOfferTests : GameTest
     {
         ToMenu();
         Application.internetReachability = NetworkReachability.NotReachable;
-        Tap("SocialReward", "OnClickTwitterButton");
+        Click("SocialReward", "OnClickTwitterButton");
         Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         Assert.Equal("https://twitter.com/examplestudio", Bridge.OpenedUrls[0]);
         Assert.True(GUIController.instance.GetSocialButtons()["Twitter"].activeSelf);

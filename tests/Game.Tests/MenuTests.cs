@@ -22,13 +22,6 @@ public class MenuTests : GameTest
         Engine.Frame();
     }
 
-    // The GUI's panels that the player sees, by field name.
-    static string[] OpenPanels()
-    {
-        return typeof(GUIController).GetFields().Where(f => f.FieldType == typeof(GameObject) && f.Name.StartsWith("panel"))
-            .Where(f => ((GameObject)f.GetValue(Gui)).activeInHierarchy).Select(f => f.Name).ToArray();
-    }
-
     static bool Active(GameObject button, string child) { return button.transform.Find(child).gameObject.activeSelf; }
 
     [Fact]

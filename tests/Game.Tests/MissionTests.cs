@@ -17,12 +17,6 @@ public class MissionTests : GameTest
         Engine.Step(3);
     }
 
-    static void Click(string target, string method, object arg = null)
-    {
-        GameObject.Find(target).SendMessage(method, arg);
-        Engine.Frame();
-    }
-
     static void StepUntil(Func<bool> done)
     {
         for (int i = 0; i < 60 * 30 && !done(); i++) Engine.Frame();

@@ -30,12 +30,6 @@ public class RaceTests : GameTest
         Engine.Step(Game.introTime);
     }
 
-    static void Click(string obj, string method, object arg = null)
-    {
-        GameObject.Find(obj).SendMessage(method, arg);
-        Engine.Frame();
-    }
-
     static void Key(KeyCode key)
     {
         Input.PressKey(key);
@@ -47,12 +41,6 @@ public class RaceTests : GameTest
 
     // The first row is laid 30 units ahead, the next ones 6 apart; the car runs 12 units a second.
     static void DriveToRow(int row) { Engine.Step((30 + 6 * row) / Player.speed); }
-
-    static string[] OpenPanels()
-    {
-        return typeof(GUIController).GetFields().Where(f => f.FieldType == typeof(GameObject) && f.Name.StartsWith("panel"))
-            .Where(f => ((GameObject)f.GetValue(Gui)).activeInHierarchy).Select(f => f.Name).ToArray();
-    }
 
     static void CrashAndLetSaveMeRunOut()
     {

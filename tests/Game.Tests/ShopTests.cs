@@ -8,7 +8,6 @@ public class ShopTests : GameTest
 {
     static ShopCharacter Shop { get { return ShopCharacter.instance; } }
     static GUIController Gui { get { return GUIController.instance; } }
-    static void Tap(string obj, string method) { GameObject.Find(obj).SendMessage(method); }
 
     /// <summary>Starts with saved balances and plays until the main menu shows.</summary>
     static void StartGame(int coins = 0, int bucks = 0)
@@ -25,8 +24,8 @@ public class ShopTests : GameTest
 
     static void OpenGarage(string panel, string scroll, int next)
     {
-        Tap("GUI", panel);
-        for (int i = 0; i < next; i++) Tap(scroll, "Next");
+        Click("GUI", panel);
+        for (int i = 0; i < next; i++) Click(scroll, "Next");
         Engine.Step(1f);
     }
 
@@ -70,15 +69,15 @@ public class ShopTests : GameTest
     {
         StartGame(coins: 1000);
         OpenGarage("OpenPanelPlayer", "CarScroll", 1);
-        Tap("panelCar", "BuyVehicle");
+        Click("panelCar", "BuyVehicle");
         Assert.Equal(500, GameData.LoadCoin());
         Assert.True(GameData.LoadUnlockCar(1));
         Assert.Equal(1, GameData.LoadSelectPlayer());
         Assert.Equal(new[] { false, true, false }, Shop.players.Select(p => p.player.activeSelf));
         Assert.Contains("soft pur_2_Car_Car_Pickup/500/Coin", Bridge.AnalyticsEvents);
-        Tap("CarScroll", "Previous");
+        Click("CarScroll", "Previous");
         Engine.Step(1f);
-        Tap("panelCar", "SelectVehicle");
+        Click("panelCar", "SelectVehicle");
         Assert.Equal(0, GameData.LoadSelectPlayer());
         Assert.True(Shop.players[0].player.activeSelf);
         Assert.Equal(500, GameData.LoadCoin());
@@ -89,7 +88,7 @@ public class ShopTests : GameTest
     {
         StartGame(coins: 5000, bucks: 5);
         OpenGarage("OpenPanelPlayer", "CarScroll", 2);
-        Tap("panelCar", "BuyVehicle");
+        Click("panelCar", "BuyVehicle");
         Assert.Equal("Store unavailable|You need 15 more bucks. The store is not available now. Try again later.", Dialog());
         Assert.Equal("Cars", Shop.CurrentAffiliation);
         Assert.False(GameData.LoadUnlockCar(2));
@@ -104,7 +103,7 @@ public class ShopTests : GameTest
     {
         StartGame(coins: 1000);
         OpenGarage("OpenPanelSkin", "SkinScroll", 1);
-        Tap("panelSkin", "BuyCharacter");
+        Click("panelSkin", "BuyCharacter");
         Assert.Equal(200, GameData.LoadCoin());
         Assert.True(GameData.LoadUnlockSkin(1));
         Assert.Equal(1, GameData.LoadSelectSkin());
@@ -118,7 +117,7 @@ public class ShopTests : GameTest
     {
         StartGame(coins: 1000);
         OpenGarage("OpenPanelSkin", "SkinScroll", 2);
-        Tap("panelSkin", "BuyCharacter");
+        Click("panelSkin", "BuyCharacter");
         Assert.Contains(Engine.Log, l => l.StartsWith("Bridge: ON_PRODUCT_PURCHASED skin_boss cancelled"));
         Assert.False(Shop.IsSkinUnlocked(2));
         Assert.False(GameData.LoadUnlockSkin(2));
@@ -184,7 +183,7 @@ public class ShopTests : GameTest
     {
         StartGame(coins: 1000);
         OpenGarage("OpenPanelPlayer", "CarScroll", 0);
-        Tap("panelCar", "BuyNitroUpgrade");
+        Click("panelCar", "BuyNitroUpgrade");
         Assert.Equal(750, GameData.LoadCoin());
         Assert.Equal(2, GameData.LoadNitroLevel(0));
         Assert.Equal(2, Shop.players[0].nitroLevel);
@@ -216,7 +215,7 @@ public class ShopTests : GameTest
         Assert.Equal("Store unavailable|You need 12000 more coins. The store is not available now. Try again later.", Dialog());
         Assert.Equal("OK", Gui.dialogYes.text);
         Assert.Equal(string.Empty, GameData.LoadPackageToBuy());
-        Tap("panelDialog", "OnClickYes");
+        Click("panelDialog", "OnClickYes");
         Shop.box.price = 100 + 12001;
         Assert.False(Shop.BuyBox());
         Assert.Null(Dialog());
@@ -419,7 +418,7 @@ public class ShopTests : GameTest
         OpenGarage("OpenPanelPlayer", "CarScroll", 1);
         Assert.Equal(new[] { "0", "500", "20" }, Shop.players.Select(p => p.priceText));
         Assert.Contains("500", Engine.Objects.Where(o => o.activeInHierarchy && o.name == "GameCurrencyPriceLabel").Select(o => o.GetComponent<UILabel>().text));
-        Tap("GUI", "OpenPanelSkin");
+        Click("GUI", "OpenPanelSkin");
         Engine.Step(1f);
         Assert.Equal(new[] { "0", "800", "BUY" }, Shop.skins.Select(s => s.priceText));
         Assert.Equal(-1f, Shop.skins[2].price);
@@ -443,7 +442,7 @@ public class ShopTests : GameTest
     {
         StartGame(coins: 300);
         GameObject.Find("GUI").SendMessage("OpenPanelShop", false);
-        Tap("GUI", "OpenPanelBuyBox");
+        Click("GUI", "OpenPanelBuyBox");
         Assert.True(Shop.BuyBox());
         Gui.OpenPanelReward(GUIController.RewardType.Box);
         Assert.Equal("Tap the safe to open it", Gui.textBoxOpen.text);
@@ -451,11 +450,11 @@ public class ShopTests : GameTest
         Assert.False(Gui.textBoxClose.gameObject.activeSelf);
         Engine.Step(2f);
         Assert.Equal(0, GameData.LoadCoin());
-        Tap("GUI", "OnPlayerTapsBoxRewardPanel");
+        Click("GUI", "OnPlayerTapsBoxRewardPanel");
         Assert.Equal("Open", Gui.box.GetComponent<Animation>().lastPlayed);
         Assert.False(Gui.textBoxOpen.gameObject.activeSelf);
         Engine.Step(0.9f);
-        Tap("GUI", "OnPlayerTapsBoxRewardPanel");
+        Click("GUI", "OnPlayerTapsBoxRewardPanel");
         Assert.True(Gui.IsPanelReward());
         Assert.False(Gui.textBoxItem.gameObject.activeSelf);
         Engine.Step(0.3f);
@@ -465,7 +464,7 @@ public class ShopTests : GameTest
         Assert.Contains(granted + " ", Gui.textBoxItem.text);
         Assert.Single(Bridge.AnalyticsEvents, e => e.StartsWith("event Safe/Buy/"));
         Assert.Equal(new[] { "Play BoxOpen", "Play BoxReward" }, SoundManager.Instance.Log);
-        Tap("GUI", "OnPlayerTapsBoxRewardPanel");
+        Click("GUI", "OnPlayerTapsBoxRewardPanel");
         Assert.False(Gui.IsPanelReward());
         Assert.False(Gui.cameraItemBox.activeSelf);
     }
@@ -475,7 +474,7 @@ public class ShopTests : GameTest
     {
         StartGame();
         Shop.UseFreeBox();
-        Tap("GUI", "OnPlayerTapsBoxRewardPanel");
+        Click("GUI", "OnPlayerTapsBoxRewardPanel");
         Engine.Step(11.5f);
         Assert.True(Gui.IsPanelReward());
         Engine.Step(1f);
@@ -491,8 +490,8 @@ public class ShopTests : GameTest
         GameData.SaveUnlockCar(carsOwned, 1); GameData.SaveUnlockCar(carsOwned, 2);
         StartGame();
         Shop.UseFreeBox();
-        Tap("GUI", "OnPlayerTapsBoxRewardPanel");
-        Engine.Step(1f);
+        Click("GUI", "OnPlayerTapsBoxRewardPanel");
+        Engine.Step(1f - Engine.FrameTime);
         Random.InitState(Seed(99.4f, 99.6f));
         Engine.Step(0.2f);
         int won = carsOwned ? GameData.LoadSelectSkin() : GameData.LoadSelectPlayer();
