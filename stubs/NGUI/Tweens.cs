@@ -25,8 +25,6 @@ public abstract class UITweener : MonoBehaviour
     int direction = 1;
     public List<EventDelegate> onFinished = new List<EventDelegate>();
 
-    public float tweenFactor { get { return factor; } }
-
     public void AddOnFinished(EventDelegate.Callback callback) { onFinished.Add(new EventDelegate(callback)); }
     public void PlayForward() { Play(true); }
     public void PlayReverse() { Play(false); }

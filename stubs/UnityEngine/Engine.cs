@@ -96,7 +96,6 @@ namespace UnityEngine
 
             foreach (Object o in toDestroy.ToArray()) DestroyNow(o);
             toDestroy.Clear();
-            Input.EndFrame();
             inFrame = false;
             if (pendingScene.HasValue) { int scene = pendingScene.Value; pendingScene = null; SceneManagement.SceneManager.LoadScene(scene); }
         }

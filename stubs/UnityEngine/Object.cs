@@ -31,8 +31,6 @@ namespace UnityEngine
         public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Clone(original); }
         public static void Destroy(Object obj) { Engine.Destroy(obj); }
         public static void Destroy(Object obj, float t) { Engine.Destroy(obj); }
-        public static void DontDestroyOnLoad(Object obj) { }
-        public static T FindObjectOfType<T>() where T : Object { return Engine.FindAll(typeof(T), false).OfType<T>().FirstOrDefault(); }
     }
 
     public class Component : Object
@@ -58,7 +56,6 @@ namespace UnityEngine
             get { return isEnabled; }
             set { if (isEnabled == value) return; isEnabled = value; Engine.RefreshBehaviour(this); }
         }
-        public bool isActiveAndEnabled { get { return isEnabled && go != null && go.activeInHierarchy; } }
     }
 
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
@@ -88,7 +85,6 @@ namespace UnityEngine
         {
             get { return active && (transform.parentTransform == null || transform.parentTransform.gameObject.activeInHierarchy); }
         }
-        public bool CompareTag(string t) { return tag == t; }
 
         public void SetActive(bool value)
         {

@@ -88,7 +88,6 @@ namespace UnityEngine
             pressed.Clear(); pressed.UnionWith(pressedNext); pressedNext.Clear();
             touches = touchesNext.ToArray(); touchesNext.Clear();
         }
-        internal static void EndFrame() { }
         internal static void Reset() { pressedNext.Clear(); pressed.Clear(); touchesNext.Clear(); touches = new Touch[0]; }
     }
 
