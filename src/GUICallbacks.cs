@@ -1,8 +1,8 @@
 using UnityEngine;
 
 // Handlers of the game's own buttons and app events: play from the menu, sound on/off, buy a box,
-// pause in a race, suspend and resume when the app leaves and comes back, and save me (paid with
-// bucks, or after a video).
+// a coin or bucks pack or a consumable in the shop, pause in a race, suspend and resume when the app
+// leaves and comes back, and save me (paid with bucks, or after a video).
 public class GUICallbacks : MonoBehaviour
 {
     public static GUICallbacks instance;
@@ -37,6 +37,42 @@ public class GUICallbacks : MonoBehaviour
     }
 
     /// <summary>
+    /// The shop's pack buttons: real-money purchases, credited by AppEventHandler when the store answers.
+    /// </summary>
+    public void OnClickBuyCoinsPack(int index)
+    {
+        ShopCharacter.instance.buying = true;
+        AlleTro.Bridge.buyProduct(ShopCharacter.instance.buyCoinsIds[index]);
+    }
+
+    public void OnClickBuyBucksPack(int index)
+    {
+        ShopCharacter.instance.buying = true;
+        AlleTro.Bridge.buyProduct(ShopCharacter.instance.buyBucksIds[index]);
+    }
+
+    /// <summary>
+    /// The consumables page's buy buttons: a bought item sparks.
+    /// </summary>
+    public void OnClickBuyImpulse()
+    {
+        if (ShopCharacter.instance.BuyImpulse())
+            GUIController.instance.ImpulseSpark();
+    }
+
+    public void OnClickBuyShield()
+    {
+        if (ShopCharacter.instance.BuyShield())
+            GUIController.instance.ShieldSpark();
+    }
+
+    public void OnClickBuyFullMultiply()
+    {
+        if (ShopCharacter.instance.BuyFullMultiply())
+            GUIController.instance.FullMultSpark();
+    }
+
+    /// <summary>
     /// Only a race on screen is paused (the back key calls this from any screen).
     /// </summary>
     public void OnClickGPPause()
@@ -63,21 +99,22 @@ public class GUICallbacks : MonoBehaviour
     }
 
     /// <summary>
-    /// The first save me ever is free. With too few bucks, the smallest bucks pack (from the
-    /// second) that covers the cost is bought, with the countdown paused; once it is credited
-    /// ShopCharacter calls this again, and a failed purchase resets the save me (AppEventHandler).
+    /// The first save me ever is free. The bucks are the saved ones plus this run's, as the panel
+    /// shows them. With too few, the smallest bucks pack (from the second) that covers the cost is
+    /// bought, with the countdown paused; once it is credited ShopCharacter calls this again, and a failed purchase resets the save me (AppEventHandler).
     /// </summary>
     public void OnClickGPSaveMe()
     {
         int cost = GameData.LoadUsedSaveMe() ? GameController.instace.GetSaveMeCost() : 0;
-        if (GameData.LoadBill() >= cost)
+        int bucks = GameData.LoadBill() + GameAttribute.gameAttribute.bill;
+        if (bucks >= cost)
         {
             if (cost > 0)
                 ShopCharacter.instance.AddBills(-cost, "SaveMe");
             saveMe();
             return;
         }
-        int pack = System.Array.FindIndex(ShopCharacter.instance.buyBillsAmount, 1, amount => GameData.LoadBill() + amount >= cost);
+        int pack = System.Array.FindIndex(ShopCharacter.instance.buyBillsAmount, 1, amount => bucks + amount >= cost);
         if (pack < 0)
             return;
         GameData.SaveBuyingNutsFromSaveMe(true);

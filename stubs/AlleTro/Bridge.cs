@@ -1,11 +1,16 @@
 // Stand-in for the game's native bridge to the phone's store, ads, sign-in, leaderboards, analytics and notifications.
+// Once billing is set up and product details are asked for, the store is loaded and the registered products'
+// prices are the texts of AlleTro/Prices.json (one a product id). Every purchase still ends cancelled by the
+// user (unpaid); only a test's own call marks a product owned.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Text.Json;
 using UnityEngine;
 
 namespace AlleTro
 {
-    // Billing answers unpaid, no ad is ever available, the player is never signed in.
+    // Billing loads its prices but answers unpaid, no ad is ever available, the player is never signed in.
     public static class Bridge
     {
         public static event Action<bool> OnBillingConnected;
@@ -32,9 +37,11 @@ namespace AlleTro
         static readonly HashSet<string> listeners = new HashSet<string>();
         static readonly HashSet<string> adListeners = new HashSet<string>();
         static readonly HashSet<string> purchased = new HashSet<string>();
+        static readonly Dictionary<string, string> prices = new Dictionary<string, string>();
+        static bool billingSetUp;
 
         public static bool IsConnected { get; private set; }
-        public static bool IsStoreLoaded { get { return false; } }
+        public static bool IsStoreLoaded { get; private set; }
         public static bool IsPlayerConnected { get { return false; } }
 
         // Stand-in only: a test's own call marks a product as owned in the store (or not).
@@ -72,9 +79,9 @@ namespace AlleTro
         public static void loadCurrentPlayerScore(string leaderboardId) { Debug.Log("Bridge: score not loaded, player not signed in"); }
         public static void reportScore(int score, string leaderboardId) { Debug.Log("Bridge: score not reported, player not signed in: " + score); }
 
-        // Store: billing connects and owned products are known, but no product's details (prices) ever load,
-        // and every purchase ends cancelled by the user.
-        public static void addProduct(string productId) { Debug.Log("Bridge: product " + productId); }
+        // Store: billing connects, owned products are known and the registered products' prices load from
+        // the data file, but every purchase ends cancelled by the user.
+        public static void addProduct(string productId) { prices[productId] = null; Debug.Log("Bridge: product " + productId); }
         public static void SubscribeInAppPurchases() { Debug.Log("Bridge: in-app purchases subscribed"); }
 
         // The set-up answers on a later frame, as the phone's store does (not inside the caller's Awake).
@@ -86,6 +93,7 @@ namespace AlleTro
 
         static void BillingSetUpFinished()
         {
+            billingSetUp = true;
             if (PassOn("ON_BILLING_SETUP_FINISHED", "true") && OnBillingConnected != null) OnBillingConnected(true);
         }
 
@@ -105,6 +113,11 @@ namespace AlleTro
 
         public static void RetrieveProducDetails()
         {
+            if (!billingSetUp) return;
+            var details = JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "AlleTro", "Prices.json")));
+            foreach (string productId in new List<string>(prices.Keys))
+                prices[productId] = details.TryGetValue(productId, out string price) ? price : null;
+            IsStoreLoaded = true;
             if (PassOn("ON_RETRIEVE_PRODUC_FINISHED", "true") && OnRetrieveProductFinished != null) OnRetrieveProductFinished(true);
         }
 
@@ -122,7 +135,7 @@ namespace AlleTro
         }
 
         public static bool IsProductPurchased(string productId) { return purchased.Contains(productId); }
-        public static string getProductLocalizedPrice(string productId) { return string.Empty; }
+        public static string getProductLocalizedPrice(string productId) { return prices.TryGetValue(productId, out string price) && price != null ? price : string.Empty; }
 
         // Ads: none is ever available; a show answers "failed".
         public static void startHeyzapAds(string publisherId, string flags) { Debug.Log("Bridge: ads started"); }

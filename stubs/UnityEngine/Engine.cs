@@ -141,7 +141,7 @@ namespace UnityEngine
             MethodInfo m = FindMethod(b.GetType(), name);
             if (m == null) { Debug.LogError("Method " + name + " not found on " + b.GetType().Name); return null; }
             ParameterInfo[] ps = m.GetParameters();
-            object[] args = ps.Length == 0 ? null : ps.Select((p, i) => i == 0 ? ConvertArg(value, p.ParameterType) : p.DefaultValue).ToArray();
+            object[] args = ps.Length == 0 ? null : ps.Select((p, i) => i == 0 && (value != null || !p.IsOptional) ? ConvertArg(value, p.ParameterType) : p.DefaultValue).ToArray();
             callDepth++;
             try { return m.Invoke(b, args); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException); return null; }

@@ -53,25 +53,6 @@ public class AppTests : GameTest
     }
 
     [Fact]
-    public void ACancelledBucksPurchaseForASaveMeStartsItsCountdownAgain()
-    {
-        GameData.SaveUsedSaveMe(true);
-        LoadMainScene();
-        Engine.Step(3f);
-        Click("Callbacks", "OnClickPlay");
-        FrameUntil(GUIController.instance.IsPanelSaveMe);
-        Engine.Step(3f);
-        Click("Callbacks", "OnClickGPSaveMe");
-        Assert.Contains("Bridge: ON_PRODUCT_PURCHASED bucks_50 cancelled", Engine.Log);
-        Assert.False(GameData.LoadBuyingNutsFromSaveMe());
-        Engine.Step(4f);
-        Assert.True(GUIController.instance.IsPanelSaveMe());
-        Engine.Step(2f);
-        Assert.False(GUIController.instance.IsPanelSaveMe());
-        Assert.True(GameData.LoadBill() < 50);
-    }
-
-    [Fact]
     public void ACoinPackTheStoreStillHoldsIsConsumedAndCredited()
     {
         Bridge.SetProductPurchasedForTest("coins_5000", true);

@@ -211,14 +211,17 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void PackPagesKeepBuyWhileTheStoreKnowsNoPrice()
+    public void PackPagesShowTheStorePricesAndAPackButtonAsksTheStoreForItsPack()
     {
         StartToMenu();
-        Engine.Log.Clear();
         Click(Gui, "OpenPanelShop", true);
-        Assert.Contains(Engine.Log, l => l.StartsWith("Bridge: ON_BILLING_SETUP_FINISHED"));
+        Assert.Equal(new[] { "$0.99", "$3.99", "$7.99" }, Gui.buyCoinsPrice.Select(l => l.text));
         Click(Gui, "OpenPanelBills");
-        Assert.All(Gui.buyBillsPrice.Concat(Gui.buyCoinsPrice), l => Assert.Equal("BUY", l.text));
+        Assert.Equal(new[] { "$0.99", "$3.99", "$7.99" }, Gui.buyBillsPrice.Select(l => l.text));
+        Engine.Log.Clear();
+        Click("Callbacks", "OnClickBuyBucksPack", 2);
+        Assert.Contains("Bridge: ON_PRODUCT_PURCHASED bucks_120 cancelled", Engine.Log);
+        Assert.False(ShopCharacter.instance.buying);
         Assert.Equal(new[] { "x10", "x50", "x120" }, Gui.buyBillsAmount.Select(l => l.text));
         Assert.True(Active(Gui.buyBillsBtt.gameObject, "Active"));
         Assert.Contains("screen Buy Coins", Bridge.AnalyticsEvents);
@@ -226,7 +229,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void ConsumablesShowPricesAndOwnedAndAreBoughtForCoins()
+    public void ConsumablesShowPricesAndOwnedAndAreBoughtForCoinsWithASpark()
     {
         GameData.SaveCoin(500); GameData.SaveShields(4);
         StartToMenu();
@@ -234,7 +237,9 @@ public class MenuTests : GameTest
         Assert.Equal(new[] { "100", "150", "200" }, new[] { Gui.impulsePrice, Gui.shieldPrice, Gui.fullMultiplyPrice }.Select(l => l.text));
         Assert.Equal("Owned: 4", Gui.shieldAmount.text);
         Assert.Contains("screen Buy Consumibles", Bridge.AnalyticsEvents);
-        Click(ShopCharacter.instance, "BuyImpulse");
+        Assert.False(Gui.impulseSpark.GetComponent<TweenPosition>().enabled);
+        Click("Callbacks", "OnClickBuyImpulse");
+        Assert.True(Gui.impulseSpark.GetComponent<TweenPosition>().enabled);
         Assert.Equal("Owned: 1", Gui.impulseAmount.text);
         Assert.Equal("400", Gui.totalCoins[0].text);
         Assert.Equal(1, GameData.LoadImpulses());

@@ -310,6 +310,36 @@ public class RaceTests : GameTest
     }
 
     [Fact]
+    public void SaveMeIsPaidWithTheBucksPickedUpInTheRun()
+    {
+        GameData.SaveUsedSaveMe(true);
+        StartRace(".B.", ".O.");
+        DriveToRow(1);
+        Assert.Equal("1", Gui.saveMeTotalBills.text);
+        Click("Callbacks", "OnClickGPSaveMe");
+        Assert.True(Game.PlayerIsRunning());
+        Assert.DoesNotContain(Engine.Log, l => l.StartsWith("Bridge: ON_PRODUCT_PURCHASED"));
+        Assert.Equal(0, GameData.LoadBill() + Run.bill);
+    }
+
+    [Fact]
+    public void ACancelledBucksPurchaseForASaveMeStartsItsCountdownAgain()
+    {
+        GameData.SaveUsedSaveMe(true);
+        StartRace(".O.");
+        DriveToRow(0);
+        Engine.Step(3f);
+        Click("Callbacks", "OnClickGPSaveMe");
+        Assert.Contains("Bridge: ON_PRODUCT_PURCHASED bucks_50 cancelled", Engine.Log);
+        Assert.False(GameData.LoadBuyingNutsFromSaveMe());
+        Engine.Step(4f);
+        Assert.True(Gui.IsPanelSaveMe());
+        Engine.Step(2f);
+        Assert.False(Gui.IsPanelSaveMe());
+        Assert.Equal(0, GameData.LoadBill());
+    }
+
+    [Fact]
     public void TheSaveMeVideoWithNoAdReadyShowsADialogAndTheOfferRunsOn()
     {
         GameData.SaveUsedSaveMe(true);
@@ -468,7 +498,7 @@ public class RaceTests : GameTest
         int shown = System.Array.FindIndex(Gui.banners, b => b.activeSelf);
         Assert.Equal(1, Gui.banners.Count(b => b.activeSelf));
         Assert.NotEqual(shown, GameData.LoadPack());
-        Assert.Equal("BUY", Gui.bannerPrice[shown].text);
+        Assert.Equal(new[] { "$4.99", "$3.99", "$2.99", "$1.99" }[shown], Gui.bannerPrice[shown].text);
     }
 
     [Fact]

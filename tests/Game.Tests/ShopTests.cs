@@ -84,13 +84,15 @@ public class ShopTests : GameTest
     }
 
     [Fact] // S3, S10
-    public void TooFewBucksForACarOnlyExplainsTheShortfall()
+    public void TooFewBucksForACarOffersABucksPackAndNoBuysNothing()
     {
         StartGame(coins: 5000, bucks: 5);
         OpenGarage("OpenPanelPlayer", "CarScroll", 2);
         Click("panelCar", "BuyVehicle");
-        Assert.Equal("Store unavailable|You need 15 more bucks. The store is not available now. Try again later.", Dialog());
+        Assert.Equal("Not enough bucks|You need 15 more bucks. Buy a pack of 50 bucks for $3.99?", Dialog());
         Assert.Equal("Cars", Shop.CurrentAffiliation);
+        Click("panelDialog", "OnClickNo");
+        Assert.DoesNotContain(Engine.Log, l => l.StartsWith("Bridge: ON_PRODUCT_PURCHASED"));
         Assert.False(GameData.LoadUnlockCar(2));
         Assert.Equal(5, GameData.LoadBill());
         Assert.Equal(5000, GameData.LoadCoin());
@@ -200,22 +202,21 @@ public class ShopTests : GameTest
         GameData.SaveCoin(100);
         Assert.False(Shop.UpgradeMultScore(0));
         Assert.Equal("Upgrade_multiplier", Shop.CurrentAffiliation);
-        Assert.Equal("Store unavailable|You need 150 more coins. The store is not available now. Try again later.", Dialog());
+        Assert.Equal("Not enough coins|You need 150 more coins. Buy a pack of 5000 coins for $3.99?", Dialog());
         Assert.Equal(100, GameData.LoadCoin());
         Assert.Equal(5, GameData.LoadShieldLevel(0));
         Assert.Equal(1, GameData.LoadMultScoreLevel(0));
     }
 
     [Fact] // S10
-    public void TheTopUpOfferNeedsAPackThatCoversThePrice()
+    public void TheTopUpOfferNeedsAPackThatCoversThePriceAndYesAsksTheStoreForIt()
     {
         StartGame(coins: 100);
         Shop.box.price = 100 + 12000;
         Assert.False(Shop.BuyBox());
-        Assert.Equal("Store unavailable|You need 12000 more coins. The store is not available now. Try again later.", Dialog());
-        Assert.Equal("OK", Gui.dialogYes.text);
-        Assert.Equal(string.Empty, GameData.LoadPackageToBuy());
+        Assert.Equal("Not enough coins|You need 12000 more coins. Buy a pack of 12000 coins for $7.99?", Dialog());
         Click("panelDialog", "OnClickYes");
+        Assert.Contains("Bridge: ON_PRODUCT_PURCHASED coins_12000 cancelled", Engine.Log);
         Shop.box.price = 100 + 12001;
         Assert.False(Shop.BuyBox());
         Assert.Null(Dialog());
@@ -374,8 +375,8 @@ public class ShopTests : GameTest
         Shop.BuyPackBills("bucks_50");
         Assert.Equal(5001, GameData.LoadCoin());
         Assert.Equal(52, GameData.LoadBill());
-        Assert.Contains("real Coins_5000/1/Cars/", Bridge.AnalyticsEvents);
-        Assert.Contains("real Bucks_50/1/Cars/", Bridge.AnalyticsEvents);
+        Assert.Contains("real Coins_5000/1/Cars/$3.99", Bridge.AnalyticsEvents);
+        Assert.Contains("real Bucks_50/1/Cars/$3.99", Bridge.AnalyticsEvents);
         GameData.SaveBuyingNutsFromSaveMe(true);
         Shop.BuyPackBills("unknown");
         Assert.Equal(52, GameData.LoadBill());
@@ -420,8 +421,7 @@ public class ShopTests : GameTest
         Assert.Contains("500", Engine.Objects.Where(o => o.activeInHierarchy && o.name == "GameCurrencyPriceLabel").Select(o => o.GetComponent<UILabel>().text));
         Click("GUI", "OpenPanelSkin");
         Engine.Step(1f);
-        Assert.Equal(new[] { "0", "800", "BUY" }, Shop.skins.Select(s => s.priceText));
-        Assert.Equal(-1f, Shop.skins[2].price);
+        Assert.Equal(new[] { "0", "800", "$1.99" }, Shop.skins.Select(s => s.priceText));
     }
 
     [Fact] // S22
