@@ -36,6 +36,8 @@ public class Controller : MonoBehaviour
     private int lane;
     private bool fullMultiply;
     private int impulsesStarted;
+    private int missionMultiplier;
+    private bool racePaused;
     private ParticlesSystem fx;
 
     void Awake()
@@ -50,13 +52,27 @@ public class Controller : MonoBehaviour
         timeSprint = timeMagnet = timeMultiply = timeCoinMultiply = timeImpulse = timeShield = 0;
         fullMultiply = false;
         impulsesStarted = 0;
+        missionMultiplier = Math.Max(1, Missions.instance.GetScoreMultiplyReward());
+        racePaused = false;
         if (fx)
+        {
             fx.DisableAll();
+            fx.EnableDerrapeInicial();
+        }
     }
 
     void Update()
     {
         GameController gc = GameController.instace;
+        // The nitro's particles stop while the race is paused and go on with it.
+        if (fx && GameAttribute.gameAttribute.pause != racePaused)
+        {
+            racePaused = GameAttribute.gameAttribute.pause;
+            if (racePaused)
+                fx.PauseNitro();
+            else
+                fx.ResumeNitro();
+        }
         if (!gc.PlayerIsRunning())
             return;
         float dt = Time.deltaTime;
@@ -69,6 +85,8 @@ public class Controller : MonoBehaviour
         {
             impulsesStarted++;
             timeImpulse = impulseDuration;
+            if (fx)
+                fx.EnableStartNitro();
         }
         UpdateTimers(dt);
 
@@ -84,10 +102,11 @@ public class Controller : MonoBehaviour
         CheckItems(p.z);
     }
 
-    // As the HUD's "X<n>" shows it: mission reward plus full multiply, times the multiply power-up.
+    // As the HUD's "X<n>" shows it: the mission reward when the run started plus full multiply, times
+    // the multiply power-up.
     private int ScoreMultiplier()
     {
-        int m = Math.Max(1, Missions.instance.GetScoreMultiplyReward());
+        int m = missionMultiplier;
         if (fullMultiply)
             m += GameController.instace.raceMultiplyValue;
         if (IsMultiplyActive())
@@ -170,7 +189,10 @@ public class Controller : MonoBehaviour
             case PatternSystem.Sprint:
                 timeSprint = sprintDuration;
                 if (fx)
+                {
+                    fx.EnableStartNitro();
                     fx.EnableNitro();
+                }
                 break;
             case PatternSystem.Magnet:
                 timeMagnet = magnetDuration;

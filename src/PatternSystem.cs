@@ -1,6 +1,7 @@
 // The level patterns: loads the patterns that the Inspector lists (the loading screen shows its
 // percent) and, during a run, lays their items ahead of the player, by lane, one pattern after
-// the other in list order, each beside a piece of roadside scenery from the pool.
+// the other in list order, each beside a piece of roadside scenery from the pool whose floor
+// takes the pattern's theme.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -35,6 +36,7 @@ public class PatternSystem : MonoBehaviour
 
     public Pattern[] patterns;
     public Pull scenery;
+    public FloorMaterialSelector floorMaterials;
     public float rowSpacing = 6f;
     public float firstRowDistance = 30f;
     public float layDistance = 90f;
@@ -135,6 +137,7 @@ public class PatternSystem : MonoBehaviour
         }
         GameObject piece = scenery.GetAvailableObject();
         piece.transform.position = new Vector3(0, 0, nextRowZ);
+        piece.transform.Find("Floor").GetComponent<Renderer>().material = floorMaterials.GetMaterialForTheme(patterns[currentItemPattern].themeId);
         piece.SetActive(true);
         foreach (TunnelObj t in piece.GetComponentsInChildren<TunnelObj>())
             t.Enable();

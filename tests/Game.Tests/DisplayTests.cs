@@ -9,16 +9,16 @@ public class DisplayTests : GameTest
     public void FrameRateIsMeasuredOverAWindowAndDrawnInColour()
     {
         LoadMainScene();
-        Assert.Equal("0 fps", GUI.Drawn.Single().text);
-        Assert.Equal(Color.red, GUI.Drawn.Single().style.normal.textColor);
+        Assert.Equal("0 fps", GUI.Drawn.Single(d => d.text.EndsWith(" fps")).text);
+        Assert.Equal(Color.red, GUI.Drawn.Single(d => d.text.EndsWith(" fps")).style.normal.textColor);
         Engine.Step(1f);
         Assert.Equal(30f, FrameRateController.Instance.CurrentFrameRate, 2);
-        Assert.Equal("30 fps", GUI.Drawn.Single().text);
-        Assert.Equal(Color.red, GUI.Drawn.Single().style.normal.textColor);
+        Assert.Equal("30 fps", GUI.Drawn.Single(d => d.text.EndsWith(" fps")).text);
+        Assert.Equal(Color.red, GUI.Drawn.Single(d => d.text.EndsWith(" fps")).style.normal.textColor);
         Time.timeScale = 0.5f;
         Engine.Step(2f);
         Assert.Equal(60f, FrameRateController.Instance.CurrentFrameRate, 2);
-        Assert.Equal(Color.green, GUI.Drawn.Single().style.normal.textColor);
+        Assert.Equal(Color.green, GUI.Drawn.Single(d => d.text.EndsWith(" fps")).style.normal.textColor);
     }
 
     [Fact]

@@ -158,6 +158,20 @@ public class RaceTests : GameTest
     }
 
     [Fact]
+    public void AMissionGroupDoneMidRunLeavesTheRunAtTheMultiplierItStartedWith()
+    {
+        GameData.SaveMissionDone(0, true); GameData.SaveMissionDone(2, true);
+        PlayerPrefs.SetFloat("MissionProgress1", 49);
+        StartRace(Once(".C."));
+        DriveToRow(0);
+        Assert.Equal(2, Missions.instance.GetScoreMultiplyReward());
+        float before = Run.distance;
+        Engine.Step(1f);
+        Assert.Equal(Player.speed, Run.distance - before, 0);
+        Assert.Equal("X1", Gui.x2score.text);
+    }
+
+    [Fact]
     public void TheMultiplierLabelShowsTheMultiplyPowerUp()
     {
         StartRace(Once(".X."));
@@ -449,6 +463,26 @@ public class RaceTests : GameTest
         Assert.Equal(score.ToString(), Gui.finalScore.text);
         Assert.Equal("1", Gui.finalCoins.text);
         Assert.Equal("1", Gui.finalBills.text);
+    }
+
+    [Fact]
+    public void ARaceFromTheMenuPicksUpTheBoxBesideTheWallAndItsEndOpensIt()
+    {
+        GameData.SaveHighScore(100000);
+        LoadMainScene();
+        Engine.Step(3f);
+        Click("Callbacks", "OnClickPlay");
+        Engine.Step(Game.introTime);
+        // the scene's patterns: coins, missions, then the wall (rows 10 to 12) with the box in its left lane
+        DriveToRow(7);
+        Key(KeyCode.LeftArrow);
+        while (Game.magicBoxCount == 0 && Run.distance < 120) Engine.Frame();
+        Key(KeyCode.RightArrow);
+        CrashAndLetSaveMeRunOut();
+        Assert.Equal(new[] { "panelReward" }, OpenPanels());
+        Click("GUI", "OnPlayerTapsBoxRewardPanel");
+        Engine.Step(3f);
+        Assert.Contains(Bridge.AnalyticsEvents, e => e.StartsWith("event Safe/Ingame/"));
     }
 
     [Fact]

@@ -9,8 +9,8 @@ public class SceneryTests : GameTest
 {
     static Controller Player { get { return GameController.instace.GetPlayerController(); } }
 
-    // Scene 0 with the given level patterns, then Play from the menu and the intro.
-    static void StartRace(string patterns = "[{\"rows\": [\"...\"]}]", int seed = 1)
+    // Scene 0 with the given level patterns, then Play from the menu and the intro (or that many seconds of it).
+    static void StartRace(string patterns = "[{\"rows\": [\"...\"]}]", int seed = 1, float intro = -1)
     {
         Random.InitState(seed);
         SceneManager.LoadScene(0);
@@ -18,7 +18,7 @@ public class SceneryTests : GameTest
         Engine.Frame();
         Engine.Step(0.5f);
         GameObject.Find("Callbacks").SendMessage("OnClickPlay");
-        Engine.Step(GameController.instace.introTime + 0.1f);
+        Engine.Step(intro < 0 ? GameController.instace.introTime + 0.1f : intro);
     }
 
     static GameObject[] Pieces() { return Engine.Objects.Where(o => o.name == "Block(Clone)").ToArray(); }
@@ -80,6 +80,29 @@ public class SceneryTests : GameTest
         Engine.Step(0.6f);
         Assert.True(fx.crashNitro.activeSelf);
         Assert.False(fx.crash.activeSelf);
+    }
+
+    [Fact]
+    public void ARunStartsWithASkidASprintOrImpulseWithTheStartNitroAndTheNitroPausesWithTheRace()
+    {
+        GameData.SaveImpulses(1); GameData.SaveNitroLevel(1, 0);
+        StartRace("[{\"rows\": [\".N.\", \"...\", \"...\", \"...\", \"...\", \"...\", \"...\", \"...\", \"...\", \"...\"]}]", intro: 0.1f);
+        ParticlesSystem fx = Player.GetComponent<ParticlesSystem>();
+        ParticleSystem nitro = fx.nitro.GetComponent<ParticleSystem>();
+        Assert.True(fx.derrapeInicial.activeSelf);
+        Engine.Step(GameController.instace.introTime);
+        Assert.False(fx.derrapeInicial.activeSelf || fx.startNitro.activeSelf);
+        Engine.Step(31f / Player.speed);
+        Assert.True(fx.startNitro.activeSelf && fx.IsNitroActive());
+        Engine.Step(fx.startNitro.GetComponent<ParticleSystem>().duration + 0.1f);
+        Assert.False(fx.startNitro.activeSelf);
+        Click("GUI", "OpenPanelConsumibles");
+        Assert.True(nitro.isPaused);
+        Click("GUI", "UseImpulse");
+        Click("GUI", "ClosePanelConsumibles");
+        Engine.Frame();
+        Assert.True(nitro.isPlaying && !nitro.isPaused);
+        Assert.True(Player.IsImpulseActive() && fx.startNitro.activeSelf);
     }
 
     [Fact]
@@ -196,12 +219,15 @@ public class SceneryTests : GameTest
     }
 
     [Fact]
-    public void SnowmenStandOnlyBesideThePatternsOfTheirTheme()
+    public void APiecesFloorAndSnowmenFollowItsPatternsTheme()
     {
         StartRace("[{\"themeId\": 0, \"rows\": [\"...\"]}, {\"themeId\": 1, \"rows\": [\"...\"]}]");
         GameObject[] laid = Laid();
         Assert.True(laid.Length > 4);
         for (int i = 0; i < laid.Length; i++)
+        {
             Assert.Equal(i % 2 == 1, Part(Part(laid[i], "Snowmen"), "Snowman").activeSelf);
+            Assert.Equal("FloorTheme" + i % 2, Part(laid[i], "Floor").GetComponent<Renderer>().material.name);
+        }
     }
 }
