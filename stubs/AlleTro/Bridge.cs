@@ -37,8 +37,8 @@ namespace AlleTro
         static readonly HashSet<string> listeners = new HashSet<string>();
         static readonly HashSet<string> adListeners = new HashSet<string>();
         static readonly HashSet<string> purchased = new HashSet<string>();
+        static readonly HashSet<string> products = new HashSet<string>();
         static readonly Dictionary<string, string> prices = new Dictionary<string, string>();
-        static bool billingSetUp;
 
         public static bool IsConnected { get; private set; }
         public static bool IsStoreLoaded { get; private set; }
@@ -81,7 +81,7 @@ namespace AlleTro
 
         // Store: billing connects, owned products are known and the registered products' prices load from
         // the data file, but every purchase ends cancelled by the user.
-        public static void addProduct(string productId) { prices[productId] = null; Debug.Log("Bridge: product " + productId); }
+        public static void addProduct(string productId) { products.Add(productId); Debug.Log("Bridge: product " + productId); }
         public static void SubscribeInAppPurchases() { Debug.Log("Bridge: in-app purchases subscribed"); }
 
         // The set-up answers on a later frame, as the phone's store does (not inside the caller's Awake).
@@ -93,7 +93,6 @@ namespace AlleTro
 
         static void BillingSetUpFinished()
         {
-            billingSetUp = true;
             if (PassOn("ON_BILLING_SETUP_FINISHED", "true") && OnBillingConnected != null) OnBillingConnected(true);
         }
 
@@ -113,10 +112,9 @@ namespace AlleTro
 
         public static void RetrieveProducDetails()
         {
-            if (!billingSetUp) return;
             var details = JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "AlleTro", "Prices.json")));
-            foreach (string productId in new List<string>(prices.Keys))
-                prices[productId] = details.TryGetValue(productId, out string price) ? price : null;
+            foreach (KeyValuePair<string, string> detail in details)
+                if (products.Contains(detail.Key)) prices[detail.Key] = detail.Value;
             IsStoreLoaded = true;
             if (PassOn("ON_RETRIEVE_PRODUC_FINISHED", "true") && OnRetrieveProductFinished != null) OnRetrieveProductFinished(true);
         }
@@ -135,7 +133,7 @@ namespace AlleTro
         }
 
         public static bool IsProductPurchased(string productId) { return purchased.Contains(productId); }
-        public static string getProductLocalizedPrice(string productId) { return prices.TryGetValue(productId, out string price) && price != null ? price : string.Empty; }
+        public static string getProductLocalizedPrice(string productId) { return prices.TryGetValue(productId, out string price) ? price : string.Empty; }
 
         // Ads: none is ever available; a show answers "failed".
         public static void startHeyzapAds(string publisherId, string flags) { Debug.Log("Bridge: ads started"); }

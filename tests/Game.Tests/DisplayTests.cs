@@ -5,20 +5,23 @@ using Xunit;
 /// <summary>Frame rate, resolution and UI motion helpers (JOBS.md O11, O12, O16, O17, O18, O19).</summary>
 public class DisplayTests : GameTest
 {
+    // The frame rate's line among what OnGUI drew (the debug pattern overlay draws too).
+    static GUI.Drawing Fps() { return GUI.Drawn.Single(d => d.text.EndsWith(" fps")); }
+
     [Fact]
     public void FrameRateIsMeasuredOverAWindowAndDrawnInColour()
     {
         LoadMainScene();
-        Assert.Equal("0 fps", GUI.Drawn.Single(d => d.text.EndsWith(" fps")).text);
-        Assert.Equal(Color.red, GUI.Drawn.Single(d => d.text.EndsWith(" fps")).style.normal.textColor);
+        Assert.Equal("0 fps", Fps().text);
+        Assert.Equal(Color.red, Fps().style.normal.textColor);
         Engine.Step(1f);
         Assert.Equal(30f, FrameRateController.Instance.CurrentFrameRate, 2);
-        Assert.Equal("30 fps", GUI.Drawn.Single(d => d.text.EndsWith(" fps")).text);
-        Assert.Equal(Color.red, GUI.Drawn.Single(d => d.text.EndsWith(" fps")).style.normal.textColor);
+        Assert.Equal("30 fps", Fps().text);
+        Assert.Equal(Color.red, Fps().style.normal.textColor);
         Time.timeScale = 0.5f;
         Engine.Step(2f);
         Assert.Equal(60f, FrameRateController.Instance.CurrentFrameRate, 2);
-        Assert.Equal(Color.green, GUI.Drawn.Single(d => d.text.EndsWith(" fps")).style.normal.textColor);
+        Assert.Equal(Color.green, Fps().style.normal.textColor);
     }
 
     [Fact]
