@@ -37,6 +37,8 @@ public class AppEventHandler : MonoBehaviour {
     private const string admobPremiumAdUnit = "ca-app-pub-XXXXXXXXXXXXXXXX/XXXXXXXXXX";
 #elif UNITY_IOS
     private const string admobPremiumAdUnit = "ca-app-pub-XXXXXXXXXXXXXXXX/XXXXXXXXXX";
+#else
+    private const string admobPremiumAdUnit = "";
 #endif
 
     /// <summary>
@@ -99,12 +101,14 @@ public class AppEventHandler : MonoBehaviour {
 
         AlleTro.Bridge.RegisterForRemoteNotifications ();
 
+#if UNITY_ANDROID
         ParsePush.ParsePushNotificationReceived += (sender, args) => {
             var pushManager = new AndroidJavaClass ("com.parse.ParsePushUnityHelper");
             var unityPlayer = new AndroidJavaClass ("com.unity3d.player.UnityPlayer");
             var activity = unityPlayer.GetStatic<AndroidJavaObject> ("currentActivity");
             pushManager.CallStatic ("handleParsePushNotificationReceived", activity, args.StringPayload);
 		};
+#endif
     }
     /**
      * Register every achievement on Apple or Android
@@ -460,6 +464,8 @@ public class AppEventHandler : MonoBehaviour {
     /// Called by the Bridge when the player is authenticated in game center
     /// </summary>
     public void OnGameCenterAuth(bool resultIsSucceeded) {
+        if(!resultIsSucceeded)
+            return;
         GameData.SavePlayerConnected(true);
 
         if(GameData.LoadShowingLeaderboard() == true) {
@@ -562,9 +568,9 @@ public class AppEventHandler : MonoBehaviour {
                 else{
                     pack.OnPackBought(true);
                     ShopCharacter.instance.buying = false;
+                    GUIController.Instance.ShowBanner();
                 }
             }
-            GUIController.Instance.ShowBanner();
         }
 		
         switch(packId) {
@@ -797,6 +803,7 @@ public class AppEventHandler : MonoBehaviour {
     {
         firstAd = false;
         SoundManager.Instance.ResumeAllSounds();
+        playerConnectionAttemps = GameData.LoadPlayerConnectionAttemps();
         if(GameData.LoadPlayerConnected() || playerConnectionAttemps < maxConnectionAttemps)
         {
             playerConnectionAttemps++;            

@@ -114,10 +114,10 @@ public class GUIResolution : MonoBehaviour {
 			float deviceAspect = (float)deviceList[device].width / (float)deviceList[device].height;
 			float aspectDiff = Mathf.Abs(screenAspectRatio - deviceAspect);
 
-			// If the screen aspect differs from the entry's, the entry matched rotated, so width
-			// becomes the height basis; for example 1080x1920 against an entry of 1920x1080 gives
-			// height 1920 * pixelSize.
-			if (aspectDiff > 0.01f) {
+			// If the screen aspect is nearer the entry's turned on its side, the entry matched
+			// rotated, so width becomes the height basis; for example 1080x1920 against an entry of
+			// 1920x1080 gives height 1920 * pixelSize.
+			if (aspectDiff > Mathf.Abs(screenAspectRatio - 1f / deviceAspect)) {
 				height = (int)(screenWidth * deviceList[device].pixelSize);
 			}
 		}

@@ -62,6 +62,8 @@ public class ParticlesSystem : MonoBehaviour {
 	private float enemyHitGetCoinsDuration;
 	private float enemyXLHitGetCoinsDuration;
 	private float coinEnemyDuration;
+	// The running DisableCrash of each crash type, so a restart stops only its own timer.
+	private Coroutine[] crashTimers = new Coroutine[3];
 
 	private ParticleSystem[] nitroParticles;
 
@@ -215,6 +217,8 @@ public class ParticlesSystem : MonoBehaviour {
 			coinBag.SetActive(false);
 		if (enemyHitGetCoins != null)
 			enemyHitGetCoins.SetActive (false);
+		if (enemyXLHitGetCoins != null)
+			enemyXLHitGetCoins.SetActive (false);
 		if (coinEnemy != null)
 			coinEnemy.SetActive (false);
 		if (brokenShield != null)
@@ -323,11 +327,10 @@ public class ParticlesSystem : MonoBehaviour {
 		if (isNitroActive) {
 			crashType = 0;
 			if (crashNitro != null) {
-				// Restarting an effect that is still visible: the running timer is stopped first
-				// so it cannot hide the new burst early. StopCoroutine by name stops every
-				// DisableCrash, including timers for the other crash types.
+				// Restarting an effect that is still visible: its running timer is stopped first
+				// so it cannot hide the new burst early; the other crash types keep theirs.
 				if (crashNitro.activeSelf) {
-					StopCoroutine ("DisableCrash");
+					StopCoroutine (crashTimers[crashType]);
 					crashNitro.SetActive (false);
 				}
 				crashNitro.SetActive (true);
@@ -337,7 +340,7 @@ public class ParticlesSystem : MonoBehaviour {
 			crashType = 1;
 			if (crashSideCar != null) {
 				if (crashSideCar.activeSelf) {
-					StopCoroutine ("DisableCrash");
+					StopCoroutine (crashTimers[crashType]);
 					crashSideCar.SetActive (false);
 				}
 				crashSideCar.SetActive (true);
@@ -360,7 +363,7 @@ public class ParticlesSystem : MonoBehaviour {
 			crashType = 2;
 			if (crash != null) {
 				if (crash.activeSelf) {
-					StopCoroutine ("DisableCrash");
+					StopCoroutine (crashTimers[crashType]);
 					crash.SetActive (false);
 				}
 				crash.SetActive (true);
@@ -377,9 +380,7 @@ public class ParticlesSystem : MonoBehaviour {
 				}
 			}
 		}
-		// Started by name so the StopCoroutine("DisableCrash") calls above can find it; a
-		// coroutine started by an IEnumerator cannot be stopped by name.
-		StartCoroutine ("DisableCrash", crashType);
+		crashTimers[crashType] = StartCoroutine ("DisableCrash", crashType);
 	}
 
 	public IEnumerator DisableCrash(int crashType) {

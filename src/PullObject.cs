@@ -10,6 +10,11 @@ public class PullObject : MonoBehaviour {
         TimerManager.Instance.AddTimer(2f, RaiseBecameInvisibleEvent, this);
     }
 
+    void OnEnable() {
+        // Taken from the pool again: a timer left from its last use must not send it back.
+        TimerManager.Instance.RemoveAllTimersFrom(this);
+    }
+
     public void RaiseBecameInvisibleEvent() {
         this.OnObjectBecameInvisible(this);
     }

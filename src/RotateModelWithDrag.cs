@@ -66,12 +66,6 @@ public class RotateModelWithDrag : MonoBehaviour
     {
         float time = 0.0f;
 
-        float normalizedEulerAngle = normalizedAngle(model.transform.localRotation.eulerAngles.y);
-        float angleDistance = originalRotation - normalizedEulerAngle;
-        // Either comparison holds for any finite value, so this is always true and the +360 target
-        // is never used.
-        bool positiveRotation = angleDistance < 180.0f || angleDistance > -180.0f;
-
         // The loop compares raw euler y against originalRotation and stops only when they are
         // within 0.01 degrees.
         while (Mathf.Abs(originalRotation - model.transform.localRotation.eulerAngles.y) > 0.01)
@@ -79,8 +73,8 @@ public class RotateModelWithDrag : MonoBehaviour
             time += Time.deltaTime;
 
             // Lerp restarts from the current angle each frame with a rising t, so the motion eases
-            // in and reaches the target when t hits 1.
-            float newRotation = Mathf.Lerp(model.transform.localRotation.eulerAngles.y, positiveRotation ? originalRotation : originalRotation + 360.0f,
+            // in and reaches the target when t hits 1; LerpAngle turns the short way round.
+            float newRotation = Mathf.LerpAngle(model.transform.localRotation.eulerAngles.y, originalRotation,
                                             time / timeUntillRecenter);
 
             newRotation = normalizedAngle(newRotation);

@@ -104,11 +104,9 @@ public class ShopBoostBannerController : MonoBehaviour
 
 	private void buyPack (string packId)
 	{
-		// The handler is added even when loading is incomplete and no purchase starts, so it stays
-		// until some later transaction ends.
-		AppEventHandler.Instance.OnTransactionFinished += onTransactionFinished;
 		if (PatternSystem.instance.GetLoadingComplete())
 		{
+			AppEventHandler.Instance.OnTransactionFinished += onTransactionFinished;
 			ShopCharacter.instance.buying = true;
 			AlleTro.Bridge.buyProduct(packId);
 		}

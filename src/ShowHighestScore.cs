@@ -5,7 +5,7 @@ public class ShowHighestScore : MonoBehaviour {
 
 	private UILabel label;
 
-	private void Start() {
+	private void Awake() {
 		label = GetComponent<UILabel>();
 	}
 

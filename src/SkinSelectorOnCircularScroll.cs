@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -80,7 +81,7 @@ public class SkinSelectorOnCircularScroll : ShopItemSelectorOnCircularScroll
 
         // Every child except the pedestal is detached, so models left over from the element's
         // previous index leave it before the new one is anchored.
-        foreach (Transform child in element.transform)
+        foreach (Transform child in element.transform.Cast<Transform>().ToArray())
         {
             if (child.name != "Pedestal")
             {

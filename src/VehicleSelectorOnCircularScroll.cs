@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -77,7 +78,7 @@ public class VehicleSelectorOnCircularScroll : ShopItemSelectorOnCircularScroll
 
         // Only the pedestal stays; other children are disabled and unparented before the new model
         // is anchored.
-        foreach (Transform child in element.transform)
+        foreach (Transform child in element.transform.Cast<Transform>().ToArray())
         {
             if (child.name != "Pedestal")
             {

@@ -112,6 +112,11 @@ public class DisplayTests : GameTest
         Screen.width = 1500; Screen.height = 2000;
         GUIResolution.instance.GetResolution();
         Assert.Equal("Tablet", GUIResolution.instance.GetDevice().name);
+        // an odd size nearest an entry as it stands is not taken as rotated
+        Screen.width = 1000; Screen.height = 2000;
+        GUIResolution.instance.GetResolution();
+        GUIResolution.instance.RefreshPanel(GameObject.Find("UI Root"));
+        Assert.Equal(1920, Find<UIRoot>("UI Root").manualHeight);
     }
 
     [Fact]

@@ -545,6 +545,10 @@ public class RaceTests : GameTest
         GameObject badge = GameObject.Find("NewRecord").transform.Find("NewRecordBadge").gameObject;
         Assert.Equal(GameData.LoadHighScore().ToString(), Find<UILabel>("BestScore").text);
         Assert.True(badge.activeSelf);
+        // a label first shown after loading shows it too
+        GameObject best = new GameObject("BestScore2");
+        best.AddComponent<UILabel>();
+        Assert.Equal(GameData.LoadHighScore().ToString(), Add<ShowHighestScore>(on: best).GetComponent<UILabel>().text);
         Click("GUI", "OpenPanelPlayer");
         Click("GUI", "OpenPanelIni");
         Assert.False(badge.activeSelf);

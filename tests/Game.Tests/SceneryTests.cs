@@ -57,6 +57,18 @@ public class SceneryTests : GameTest
         Assert.True(piece.activeSelf);
         Engine.Step(0.2f);
         Assert.False(piece.activeSelf);
+        // a piece taken back and laid again within the two seconds stays out
+        GameObject other = Laid().Last();
+        other.SendMessage("OnBecameInvisible");
+        Engine.Step(1f);
+        other.SetActive(false); other.SetActive(true);
+        Engine.Step(1.5f);
+        Assert.True(other.activeSelf);
+        // a periodic timer more than one period behind each frame keeps firing
+        int fired = 0;
+        AlleTro.Timer.TimerManager.Instance.AddTimer(0.01f, () => fired++, Player, true);
+        Engine.Step(0.5f);
+        Assert.Equal(15, fired);
     }
 
     [Fact]
@@ -79,6 +91,11 @@ public class SceneryTests : GameTest
         // a crash during the sprint shows the nitro crash
         Engine.Step(0.6f);
         Assert.True(fx.crashNitro.activeSelf);
+        Assert.False(fx.crash.activeSelf);
+        // a nitro crash again while another crash shows leaves that one's timer running
+        fx.EnableCrash(Player.transform.position, true, false, false);
+        fx.EnableCrash(Player.transform.position, true, false, true);
+        Engine.Step(fx.crash.GetComponent<ParticleSystem>().duration + 0.1f);
         Assert.False(fx.crash.activeSelf);
     }
 

@@ -30,12 +30,12 @@ namespace AlleTro.Timer
             this.timePassedSinceTimerStart += deltaTime;
 
             // A large deltaTime fires at most once per update, even when several periods have
-            // passed.
+            // passed; a periodic timer catches up over the next updates.
             if (this.timePassedSinceTimerStart >= this.timeOut)
                 this.onTimeOut();
         }
 
-        internal bool TimerOutOfDate { get { return this.timePassedSinceTimerStart >= this.timeOut; } }
+        internal bool TimerOutOfDate { get { return !this.isPeriodic && this.timePassedSinceTimerStart >= this.timeOut; } }
 
         private void onTimeOut()
         {

@@ -38,8 +38,7 @@ namespace AlleTro.Timer
 
         void LateUpdate()
         {
-            // Expired timers are removed after Update. A periodic timer can still match this if it
-            // was more than one period behind.
+            // Expired one-shot timers are removed after Update; a periodic timer is never out of date.
             this.timers.RemoveAll(pair => pair.Value.TimerOutOfDate);
         }
 
