@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-/// <summary>The app's SDK start-up, store results, ads, life cycle, back key and version check (JOBS.md A1-A13).</summary>
+/// <summary>The app's SDK start-up, store results, ads, life cycle, back key and version check.</summary>
 public class AppTests : GameTest
 {
     static void FrameUntil(System.Func<bool> done)

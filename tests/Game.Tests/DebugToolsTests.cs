@@ -2,7 +2,7 @@ using I2.Loc;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The debug object's buttons (JOBS.md O19).</summary>
+/// <summary>The debug object's buttons.</summary>
 public class DebugToolsTests : GameTest
 {
     [Fact]

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Frame rate, resolution and UI motion helpers (JOBS.md O11, O12, O16, O17, O18, O19).</summary>
+/// <summary>Frame rate, resolution and UI motion helpers.</summary>
 public class DisplayTests : GameTest
 {
     // The frame rate's line among what OnGUI drew (the debug pattern overlay draws too).

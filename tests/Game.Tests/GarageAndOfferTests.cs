@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-/// <summary>Packs, the garage's carousels, upgrades and model drag, the shop's offers and the social follow reward (JOBS.md O1-O8).</summary>
+/// <summary>Packs, the garage's carousels, upgrades and model drag, the shop's offers and the social follow reward.</summary>
 public class GarageAndOfferTests : GameTest
 {
     /// <summary>A widget that the component holds in a private inspector field.</summary>

@@ -4,7 +4,7 @@ using AlleTro;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Loading, main menu, garage tabs, shop pages, options, news, dialog and screen names (JOBS.md G1-G6, G10-G13, G31, G36, G37).</summary>
+/// <summary>Loading, main menu, garage tabs, shop pages, options, news, dialog and screen names.</summary>
 public class MenuTests : GameTest
 {
     static GUIController Gui { get { return GUIController.instance; } }

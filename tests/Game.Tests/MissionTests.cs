@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Gameplay, daily and collect missions through races (JOBS.md G7, G8, G9, G22, G28, G32, G34, S9, O9).</summary>
+/// <summary>Gameplay, daily and collect missions through races.</summary>
 public class MissionTests : GameTest
 {
     static GUIController Gui { get { return GUIController.instance; } }

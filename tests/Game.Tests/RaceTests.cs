@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-/// <summary>The race: play, run, pickups, boosts, save me, pause, end and score (JOBS.md G14-G21, G23-G30, G35, S2, S14, S17, O10).</summary>
+/// <summary>The race: play, run, pickups, boosts, save me, pause, end and score.</summary>
 public class RaceTests : GameTest
 {
     public RaceTests() { Bridge.AnalyticsEvents.Clear(); }

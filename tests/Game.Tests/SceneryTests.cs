@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-/// <summary>The run's scenery: the pool of roadside pieces, run-time timers, effects, traffic and set pieces (JOBS.md O13-O17).</summary>
+/// <summary>The run's scenery: the pool of roadside pieces, run-time timers, effects, traffic and set pieces.</summary>
 public class SceneryTests : GameTest
 {
     static Controller Player { get { return GameController.instace.GetPlayerController(); } }

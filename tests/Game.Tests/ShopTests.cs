@@ -3,7 +3,7 @@ using AlleTro;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Garage, shop, boxes and free rewards (JOBS.md S1, S3-S8, S10-S13, S15, S16, S18-S22, G33).</summary>
+/// <summary>Garage, shop, boxes and free rewards.</summary>
 public class ShopTests : GameTest
 {
     static ShopCharacter Shop { get { return ShopCharacter.instance; } }
@@ -31,7 +31,7 @@ public class ShopTests : GameTest
 
     static string Dialog() { return Gui.IsPanelDialog() ? Gui.dialogTitle.text + "|" + Gui.dialogMessage.text : null; }
 
-    [Fact] // S1
+    [Fact]
     public void TheShowroomShowsTheSavedCarAndSkin()
     {
         GameData.SaveUnlockCar(true, 1); GameData.SaveSelectPlayer(1);
@@ -51,7 +51,7 @@ public class ShopTests : GameTest
         Assert.False(lights.activeSelf);
     }
 
-    [Fact] // S1
+    [Fact]
     public void UpgradeLevelsAreClampedOnlyOnTheFirstLoad()
     {
         GameData.SaveNitroLevel(9, 1);
@@ -64,7 +64,7 @@ public class ShopTests : GameTest
         Assert.Equal(9, Shop.players[1].nitroLevel);
     }
 
-    [Fact] // S3
+    [Fact]
     public void BuyingACarInTheGarageChargesCoinsAndSelectsIt()
     {
         StartGame(coins: 1000);
@@ -83,7 +83,7 @@ public class ShopTests : GameTest
         Assert.Equal(500, GameData.LoadCoin());
     }
 
-    [Fact] // S3, S10
+    [Fact]
     public void TooFewBucksForACarOffersABucksPackAndNoBuysNothing()
     {
         StartGame(coins: 5000, bucks: 5);
@@ -100,7 +100,7 @@ public class ShopTests : GameTest
         Assert.True(Shop.players[0].player.activeSelf);
     }
 
-    [Fact] // S4
+    [Fact]
     public void BuyingASkinForCoinsDressesTheDriver()
     {
         StartGame(coins: 1000);
@@ -114,7 +114,7 @@ public class ShopTests : GameTest
         Assert.Contains("soft pur_2_Skin_Skin_Clown/800/Coin", Bridge.AnalyticsEvents);
     }
 
-    [Fact] // S4
+    [Fact]
     public void ASkinForRealMoneyGoesToTheStoreAndStaysLocked()
     {
         StartGame(coins: 1000);
@@ -126,7 +126,7 @@ public class ShopTests : GameTest
         Assert.Equal(1000, GameData.LoadCoin());
     }
 
-    [Fact] // S5
+    [Fact]
     public void BoxUnlocksAreFlaggedAndBulkUnlocksAreNotSaved()
     {
         StartGame();
@@ -145,7 +145,7 @@ public class ShopTests : GameTest
         Assert.Equal(2, GameData.LoadSelectPlayer());
     }
 
-    [Fact] // S6
+    [Fact]
     public void LookupsFindItemsByIdAndUnknownIdsFindNothing()
     {
         StartGame();
@@ -158,7 +158,7 @@ public class ShopTests : GameTest
         Assert.False(Shop.AllSkinsUnlocked());
     }
 
-    [Fact] // S7
+    [Fact]
     public void RefundsLockItemsAgainUnlessAPackCoversThem()
     {
         StartGame();
@@ -180,7 +180,7 @@ public class ShopTests : GameTest
         Assert.False(Shop.IsSkinUnlocked(2));
     }
 
-    [Fact] // S8
+    [Fact]
     public void UpgradingNitroInTheGarageChargesTheNextLevel()
     {
         StartGame(coins: 1000);
@@ -192,7 +192,7 @@ public class ShopTests : GameTest
         Assert.Contains("soft pur_Upgrade_nitro_Car_Sedan/250/Coin", Bridge.AnalyticsEvents);
     }
 
-    [Fact] // S8
+    [Fact]
     public void UpgradesStopAtTheTableEndAndAskForCoinsWhenShort()
     {
         GameData.SaveShieldLevel(5, 0);
@@ -208,7 +208,7 @@ public class ShopTests : GameTest
         Assert.Equal(1, GameData.LoadMultScoreLevel(0));
     }
 
-    [Fact] // S10
+    [Fact]
     public void TheTopUpOfferNeedsAPackThatCoversThePriceAndYesAsksTheStoreForIt()
     {
         StartGame(coins: 100);
@@ -223,7 +223,7 @@ public class ShopTests : GameTest
         Assert.Equal(100, GameData.LoadCoin());
     }
 
-    [Fact] // S11
+    [Fact]
     public void ABoxCostsItsPriceAndTooFewCoinsAreRefused()
     {
         StartGame(coins: 500);
@@ -237,7 +237,7 @@ public class ShopTests : GameTest
         Assert.NotNull(Dialog());
     }
 
-    [Fact] // S12
+    [Fact]
     public void EveryBoxRewardIsGrantedAndSaved()
     {
         StartGame();
@@ -267,7 +267,7 @@ public class ShopTests : GameTest
         Assert.Equal(5, seen.Count);
     }
 
-    [Fact] // S12
+    [Fact]
     public void CappedItemsAndOwnedCarsFallToTheNextBand()
     {
         StartGame();
@@ -298,7 +298,7 @@ public class ShopTests : GameTest
         while (true) { float r = (float)new System.Random(seed).NextDouble() * 100f; if (r >= from && r < to) return seed; seed++; }
     }
 
-    [Fact] // S13
+    [Fact]
     public void BuyingASpeedBoostChargesCoinsAndShowsTheCount()
     {
         StartGame(coins: 1000);
@@ -309,7 +309,7 @@ public class ShopTests : GameTest
         Assert.Contains("soft pur_Item_SpeedBoost/100/Coin", Bridge.AnalyticsEvents);
     }
 
-    [Fact] // S13
+    [Fact]
     public void ItemsStopAtTheCapAndTooFewCoinsAskForMore()
     {
         GameData.SaveShields(10);
@@ -325,7 +325,7 @@ public class ShopTests : GameTest
         Assert.Equal(15, GameData.LoadShields());
     }
 
-    [Fact] // S15
+    [Fact]
     public void TheFreeBoxWithoutAVideoShowsTheNoVideoDialog()
     {
         StartGame();
@@ -336,7 +336,7 @@ public class ShopTests : GameTest
         Assert.Equal(0, GameData.LoadFreeBoxCount());
     }
 
-    [Fact] // S15
+    [Fact]
     public void FreeBoxesWaitBetweenUsesAndStopAtTheMaximum()
     {
         StartGame();
@@ -356,7 +356,7 @@ public class ShopTests : GameTest
         Assert.True(Shop.IsFreeBoxAvailable());
     }
 
-    [Fact] // S16
+    [Fact]
     public void FreeCoinsWithoutAVideoShowTheNoVideoDialog()
     {
         StartGame(coins: 10);
@@ -366,7 +366,7 @@ public class ShopTests : GameTest
         Assert.Equal(10, GameData.LoadCoin());
     }
 
-    [Fact] // S18
+    [Fact]
     public void BoughtCoinAndBuckPacksAreCredited()
     {
         StartGame(coins: 1, bucks: 2);
@@ -384,7 +384,7 @@ public class ShopTests : GameTest
         Assert.Equal(3, SoundManager.Instance.Log.Count(s => s == "Play BuyClick"));
     }
 
-    [Fact] // S19
+    [Fact]
     public void TheStarterPackCountsAsOwnedOnceItsCarAndSkinAre()
     {
         StartGame(coins: 800, bucks: 20);
@@ -400,7 +400,7 @@ public class ShopTests : GameTest
         Assert.True(Shop.IsStarterPackUnlocked());
     }
 
-    [Fact] // S20
+    [Fact]
     public void NoAdsAndDoubleCoinsAreKept()
     {
         StartGame();
@@ -412,7 +412,7 @@ public class ShopTests : GameTest
         Assert.True(GameController.instace.noAds && GameController.instace.coinsx2);
     }
 
-    [Fact] // S21
+    [Fact]
     public void GaragePricesShowCoinsBucksOrTheStoreText()
     {
         StartGame();
@@ -424,7 +424,7 @@ public class ShopTests : GameTest
         Assert.Equal(new[] { "0", "800", "$1.99" }, Shop.skins.Select(s => s.priceText));
     }
 
-    [Fact] // S22
+    [Fact]
     public void BalanceChangesShowOnEveryTotalLabelAndAreLogged()
     {
         StartGame(bucks: 25);
@@ -437,7 +437,7 @@ public class ShopTests : GameTest
         Assert.Contains("event CoinsBalanceChange/Test-50/-50", Bridge.AnalyticsEvents);
     }
 
-    [Fact] // G33
+    [Fact]
     public void OpeningABoxFromTheShopRevealsAndGrantsTheReward()
     {
         StartGame(coins: 300);
@@ -469,7 +469,7 @@ public class ShopTests : GameTest
         Assert.False(Gui.cameraItemBox.activeSelf);
     }
 
-    [Fact] // G33
+    [Fact]
     public void AnOpenedBoxClosesByItselfAfterTwelveSeconds()
     {
         StartGame();
@@ -482,7 +482,7 @@ public class ShopTests : GameTest
         Assert.Equal(1, Bridge.AnalyticsEvents.Count(e => e.StartsWith("event Safe/Video/")));
     }
 
-    [Theory] // G33
+    [Theory]
     [InlineData(false)]
     [InlineData(true)]
     public void ACarOrSkinWonFromTheBoxIsShownAndLogged(bool carsOwned)
