@@ -114,8 +114,7 @@ public partial class GUIController : MonoBehaviour {
 	/// this takes about five frames, and then the GP panel reopens.
 	/// </summary>
 	public IEnumerator ChangeMissionGroup() {
-		Vector3 scaleIni = backMissionMM [0].transform.localScale;
-		Vector3 scale = scaleIni;
+		Vector3 scale = backMissionMM [0].transform.localScale;
 		float dif = 0.2f;
 		while (scale.x > 0) {
 

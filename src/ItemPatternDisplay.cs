@@ -48,7 +48,7 @@ public class ItemPatternDisplay : MonoBehaviour
         GUIStyle style = new GUIStyle();
         Rect rect = new Rect(0, h - h * 4 / 100, w, h * 2 / 100);
         style.alignment = TextAnchor.UpperLeft;
-        style.fontSize = (int)(h * 2 / 100);
+        style.fontSize = h * 2 / 100;
         // Despite the labels, this shows the two oldest stored indexes.
         string text = string.Format("Current Pattern: {0:0.}\nNextPattern: {1:0.}", this.patternIndexes[0], this.patternIndexes[1]);
         GUI.Label(rect, text, style);
