@@ -1219,7 +1219,7 @@ public class ShopCharacter : MonoBehaviour
         }
         BoxItemInfo info = new BoxItemInfo();
         float nItem = UnityEngine.Random.Range(0.0f,100.0f);
-        int amount = UnityEngine.Random.Range(0, 101);
+        int tierRoll = UnityEngine.Random.Range(0, 101);
         // A consumable band is skipped when that item is already at the cap. The roll then falls
         // through to the next band's condition. For example, a roll of 5 with shields maxed out is
         // also below 36, so it gives impulses if those are under the cap; otherwise it falls
@@ -1231,19 +1231,19 @@ public class ShopCharacter : MonoBehaviour
             // The tier roll maps to amounts 1 to 5. Out of 101 equally likely values, 0..35 (36
             // values) gives 1, 36..58 (23) gives 2, 59..76 (18) gives 3, 77..91 (15) gives 4 and
             // 92..100 (9) gives 5.
-            if(amount < 36)
+            if(tierRoll < 36)
             {
                 info.amount = 1;
             }
-            else if(amount < 59)
+            else if(tierRoll < 59)
             {
                 info.amount = 2;
             }
-            else if(amount < 77)
+            else if(tierRoll < 77)
             {
                 info.amount = 3;
             }
-            else if(amount < 92)
+            else if(tierRoll < 92)
             {
                 info.amount = 4;
             }
@@ -1259,19 +1259,19 @@ public class ShopCharacter : MonoBehaviour
         {
             info.item = BoxItem.Impulse;
 
-            if(amount < 36)
+            if(tierRoll < 36)
             {
                 info.amount = 1;
             }
-            else if(amount < 59)
+            else if(tierRoll < 59)
             {
                 info.amount = 2;
             }
-            else if(amount < 77)
+            else if(tierRoll < 77)
             {
                 info.amount = 3;
             }
-            else if(amount < 92)
+            else if(tierRoll < 92)
             {
                 info.amount = 4;
             }
@@ -1285,19 +1285,19 @@ public class ShopCharacter : MonoBehaviour
         {
             info.item = BoxItem.FullMultiply;
 
-            if(amount < 36)
+            if(tierRoll < 36)
             {
                 info.amount = 1;
             }
-            else if(amount < 59)
+            else if(tierRoll < 59)
             {
                 info.amount = 2;
             }
-            else if(amount < 77)
+            else if(tierRoll < 77)
             {
                 info.amount = 3;
             }
-            else if(amount < 92)
+            else if(tierRoll < 92)
             {
                 info.amount = 4;
             }
@@ -1314,19 +1314,19 @@ public class ShopCharacter : MonoBehaviour
 
             // These use the same tier thresholds as the consumables, giving 200, 500, 1000, 2500
             // or 5000 coins.
-            if(amount < 36)
+            if(tierRoll < 36)
             {
                 info.amount = 200;
             }
-            else if(amount < 59)
+            else if(tierRoll < 59)
             {
                 info.amount = 500;
             }
-            else if(amount < 77)
+            else if(tierRoll < 77)
             {
                 info.amount = 1000;
             }
-            else if(amount < 92)
+            else if(tierRoll < 92)
             {
                 info.amount = 2500;
             }
@@ -1340,19 +1340,19 @@ public class ShopCharacter : MonoBehaviour
         else if(nItem < 99.4)
         {
             info.item = BoxItem.Bill;
-            if(amount < 36)
+            if(tierRoll < 36)
             {
                 info.amount = 1;
             }
-            else if(amount < 59)
+            else if(tierRoll < 59)
             {
                 info.amount = 3;
             }
-            else if(amount < 77)
+            else if(tierRoll < 77)
             {
                 info.amount = 5;
             }
-            else if(amount < 92)
+            else if(tierRoll < 92)
             {
                 info.amount = 7;
             }
@@ -1508,9 +1508,9 @@ public class ShopCharacter : MonoBehaviour
     {
         return usingImpulse;
     }
-    public void SetImpulsesOwned(int num)
+    public void SetImpulsesOwned(int count)
     {
-        impulsesOwned = num;
+        impulsesOwned = count;
     }
 
     public int GetImpulsesOwned()
@@ -1611,9 +1611,9 @@ public class ShopCharacter : MonoBehaviour
         return usingShield;
     }
 
-    public void SetShieldsOwned(int num)
+    public void SetShieldsOwned(int count)
     {
-        shieldsOwned = num;
+        shieldsOwned = count;
     }
 
     public int GetShieldsOwned()
@@ -1709,9 +1709,9 @@ public class ShopCharacter : MonoBehaviour
         return usingFullMultiply;
     }
 
-    public void SetFullMultiplysOwned(int num)
+    public void SetFullMultiplysOwned(int count)
     {
-        fullMultiplysOwned = num;
+        fullMultiplysOwned = count;
     }
 
     public int GetFullMultiplysOwned()
@@ -2197,7 +2197,7 @@ public class ShopCharacter : MonoBehaviour
         for(int i=0; i<players.Length; i++)
         {
             Controller controller = players[i].player.GetComponent<Controller>();
-            controller.GetComponent<Controller>().EnablePilot();
+            controller.EnablePilot();
         }
     }
 
@@ -2206,19 +2206,19 @@ public class ShopCharacter : MonoBehaviour
         for(int i=0; i<players.Length; i++)
         {
             Controller controller = players[i].player.GetComponent<Controller>();
-            controller.GetComponent<Controller>().DisablePilot();
+            controller.DisablePilot();
         }
     }
     
     public void EnablePilot(int i)
     {
         Controller controller = players[i].player.GetComponent<Controller>();
-        controller.GetComponent<Controller>().EnablePilot();
+        controller.EnablePilot();
     }
     public void DisablePilot(int i)
     {
         Controller controller = players[i].player.GetComponent<Controller>();
-        controller.GetComponent<Controller>().DisablePilot();
+        controller.DisablePilot();
     }
 
     public void ShowSidewalksBehind()
