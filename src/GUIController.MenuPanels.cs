@@ -213,9 +213,9 @@ public partial class GUIController : MonoBehaviour {
 	/// (100,0,0), localPosition (20,50,0) gives from (20,50,0), to (120,50,0).
 	/// </summary>
 	private void InitTweenFrom(TweenPosition tween){
-		Vector3 dif = tween.from;
+		Vector3 oldFrom = tween.from;
 		tween.from = tween.transform.localPosition;
-		tween.to += tween.from - dif;
+		tween.to += tween.from - oldFrom;
 	}
 
 	/// <summary>
@@ -224,9 +224,9 @@ public partial class GUIController : MonoBehaviour {
 	/// (-200,0,0), localPosition (30,10,0) gives to (30,10,0), from (-170,10,0).
 	/// </summary>
 	private void InitTweenTo(TweenPosition tween){
-		Vector3 dif = tween.to;
+		Vector3 oldTo = tween.to;
 		tween.to = tween.transform.localPosition;
-		tween.from += tween.to - dif;
+		tween.from += tween.to - oldTo;
 	}
 
 	/// <summary>
@@ -235,11 +235,11 @@ public partial class GUIController : MonoBehaviour {
 	/// depth.
 	/// </summary>
 	private void Set3D(Vector3 elem2Dpos, GameObject elem3D){
-		Vector3 fl = cameraGUI.GetComponent<Camera>().WorldToScreenPoint(elem2Dpos);
+		Vector3 screenPos = cameraGUI.GetComponent<Camera>().WorldToScreenPoint(elem2Dpos);
 		// Depth is 2 units past the near clip plane, so the object is never clipped. Example:
 		// nearClipPlane 0.3 puts it at depth 2.3.
-		fl.z = cameraGUI3D.GetComponent<Camera>().nearClipPlane + 2f;
-		elem3D.transform.position = cameraGUI3D.GetComponent<Camera>().ScreenToWorldPoint (fl);
+		screenPos.z = cameraGUI3D.GetComponent<Camera>().nearClipPlane + 2f;
+		elem3D.transform.position = cameraGUI3D.GetComponent<Camera>().ScreenToWorldPoint (screenPos);
 	}
 
 

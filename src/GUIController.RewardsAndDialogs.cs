@@ -160,18 +160,18 @@ public partial class GUIController : MonoBehaviour {
     }
 
     void CheckGiveItems() {
-        string openFrom1 = "Ingame";
+        string openFrom = "Ingame";
         if (panelShop.activeInHierarchy) {
-            openFrom1 = "Buy";
+            openFrom = "Buy";
         }
         else if (panelIni.activeInHierarchy) {
-            openFrom1 = "Video";
+            openFrom = "Video";
         }
         if (cameraItemBox.activeInHierarchy && boxOpened && !boxItemsGiven && Time.time - boxOpenTime > boxOpenWaitItem) {
             ShopCharacter.BoxItemInfo reward = ShopCharacter.instance.UseBox();
             switch (reward.item) {
                 case ShopCharacter.BoxItem.Impulse:
-                    Bridge.logEventGoogleAnalytics("Safe", openFrom1, "Item_SpeedBoost_"+reward.amount);
+                    Bridge.logEventGoogleAnalytics("Safe", openFrom, "Item_SpeedBoost_"+reward.amount);
                     boxImpulse.SetActive(true);
                     if (reward.amount == 1) {
                         textBoxItem.text = reward.amount + " " + Missions.instance.GetLanguageSource().GetTermTranslation("TEXTOS/TEXTO_54");
@@ -180,7 +180,7 @@ public partial class GUIController : MonoBehaviour {
                     }
                     break;
                 case ShopCharacter.BoxItem.Shield:
-                    Bridge.logEventGoogleAnalytics("Safe", openFrom1, "Item_Shield_"+reward.amount);
+                    Bridge.logEventGoogleAnalytics("Safe", openFrom, "Item_Shield_"+reward.amount);
                     boxShield.SetActive(true);
                     if (reward.amount == 1) {
                         textBoxItem.text = reward.amount + " " + Missions.instance.GetLanguageSource().GetTermTranslation("TEXTOS/TEXTO_56");
@@ -189,17 +189,17 @@ public partial class GUIController : MonoBehaviour {
                     }
                     break;
                 case ShopCharacter.BoxItem.FullMultiply:
-                    Bridge.logEventGoogleAnalytics("Safe", openFrom1, "Item_Multiplier_"+reward.amount);
+                    Bridge.logEventGoogleAnalytics("Safe", openFrom, "Item_Multiplier_"+reward.amount);
                     boxFullMultiply.SetActive(true);
                     textBoxItem.text = reward.amount + " " + Missions.instance.GetLanguageSource().GetTermTranslation("TEXTOS/TEXTO_58");
                     break;
                 case ShopCharacter.BoxItem.Coin:
-                    Bridge.logEventGoogleAnalytics("Safe", openFrom1, "Coins_"+reward.amount);
+                    Bridge.logEventGoogleAnalytics("Safe", openFrom, "Coins_"+reward.amount);
                     boxCoin.SetActive(true);
                     textBoxItem.text = reward.amount + " " + Missions.instance.GetLanguageSource().GetTermTranslation("TEXTOS/TEXTO_59");
                     break;
                 case ShopCharacter.BoxItem.Bill:
-                    Bridge.logEventGoogleAnalytics("Safe", openFrom1, "Bucks_"+reward.amount);
+                    Bridge.logEventGoogleAnalytics("Safe", openFrom, "Bucks_"+reward.amount);
                     boxBill.SetActive(true);
                     if (reward.amount == 1) {
                         textBoxItem.text = reward.amount + " " + Missions.instance.GetLanguageSource().GetTermTranslation("TEXTOS/TEXTO_60");
@@ -209,23 +209,23 @@ public partial class GUIController : MonoBehaviour {
                     break;
                 case ShopCharacter.BoxItem.Car:
                     ShopCharacter car = GameObject.Find("ShopCharacter").GetComponent<ShopCharacter>();
-                    Bridge.logEventGoogleAnalytics("Safe", openFrom1, "Car_"+car.players[reward.amount].analyticsId);
+                    Bridge.logEventGoogleAnalytics("Safe", openFrom, "Car_"+car.players[reward.amount].analyticsId);
                     boxCar[reward.amount].SetActive(true);
                     textBoxItem.text = Missions.instance.GetLanguageSource().GetTermTranslation("TEXTOS/TEXTO_116");
                     break;
                 case ShopCharacter.BoxItem.Skin:
                     ShopCharacter skin = GameObject.Find("ShopCharacter").GetComponent<ShopCharacter>();
-                    Bridge.logEventGoogleAnalytics("Safe", openFrom1, "Skin_"+skin.skins[reward.amount].analyticsId);
+                    Bridge.logEventGoogleAnalytics("Safe", openFrom, "Skin_"+skin.skins[reward.amount].analyticsId);
                     boxSkin[reward.amount].SetActive(true);
                     textBoxItem.text = Missions.instance.GetLanguageSource().GetTermTranslation("TEXTOS/TEXTO_117");
                     break;
                 case ShopCharacter.BoxItem.Superpack_Coins:
-                    Bridge.logEventGoogleAnalytics("Safe", openFrom1, "Coins_"+reward.amount);
+                    Bridge.logEventGoogleAnalytics("Safe", openFrom, "Coins_"+reward.amount);
                     boxPackCoin.SetActive(true);
                     textBoxItem.text = Missions.instance.GetLanguageSource().GetTermTranslation("TEXTOS/TEXTO_118") + " " + reward.amount + " " + Missions.instance.GetLanguageSource().GetTermTranslation("TEXTOS/TEXTO_59");
                     break;
                 case ShopCharacter.BoxItem.Superpack_Bills:
-                    Bridge.logEventGoogleAnalytics("Safe", openFrom1, "Bucks_"+reward.amount);
+                    Bridge.logEventGoogleAnalytics("Safe", openFrom, "Bucks_"+reward.amount);
                     boxPackBill.SetActive(true);
                     textBoxItem.text = Missions.instance.GetLanguageSource().GetTermTranslation("TEXTOS/TEXTO_118") + " " + reward.amount + " " + Missions.instance.GetLanguageSource().GetTermTranslation("TEXTOS/TEXTO_61");
                     break;

@@ -144,8 +144,7 @@ public partial class GUIController : MonoBehaviour
 		GUIResolution.Device device = GUIResolution.instance.GetDevice();
 		if (device != null)
 		{
-			string name = device.name;
-			switch (name)
+			switch (device.name)
 			{
 			case "iPad2x":
 				this.box3D.transform.localScale = new Vector3(250f, 250f, 250f);
@@ -206,8 +205,7 @@ public partial class GUIController : MonoBehaviour
 		GUIResolution.Device device = GUIResolution.instance.GetDevice();
 		if (device != null)
 		{
-			string name = device.name;
-			switch (name)
+			switch (device.name)
 			{
 			case "iPad2x":
 				// Reward 4 shows two models placed symmetrically ±0.3 on x around the centre of
@@ -356,12 +354,12 @@ public partial class GUIController : MonoBehaviour
 		// applies the first frame of Open at once, so a box left open by an earlier purchase snaps
 		// back to its closed pose before Idle starts. Without the Sample call the old pose would
 		// stay until the next animation update.
-		Animation component = this.box.GetComponent<Animation>();
-		component["Open"].normalizedTime = 0f;
-		component.Play("Open");
-		component.Sample();
-		component.Stop();
-		component.Play("Idle");
+		Animation boxAnimation = this.box.GetComponent<Animation>();
+		boxAnimation["Open"].normalizedTime = 0f;
+		boxAnimation.Play("Open");
+		boxAnimation.Sample();
+		boxAnimation.Stop();
+		boxAnimation.Play("Idle");
 		this.panelBuyBoxInfo.SetActive(false);
 	}
 
@@ -528,29 +526,29 @@ public partial class GUIController : MonoBehaviour
 		// Both sound buttons need children named exactly "ON" and "OFF". If either is missing,
 		// .gameObject on the null result throws. The MM and GP buttons always end up showing the
 		// same saved state.
-		GameObject gameObject = this.soundBttMM.transform.Find("ON").gameObject;
-		GameObject gameObject2 = this.soundBttMM.transform.Find("OFF").gameObject;
+		GameObject onIcon = this.soundBttMM.transform.Find("ON").gameObject;
+		GameObject offIcon = this.soundBttMM.transform.Find("OFF").gameObject;
 		if (GameData.LoadSound())
 		{
-			gameObject.SetActive(true);
-			gameObject2.SetActive(false);
+			onIcon.SetActive(true);
+			offIcon.SetActive(false);
 		}
 		else
 		{
-			gameObject.SetActive(false);
-			gameObject2.SetActive(true);
+			onIcon.SetActive(false);
+			offIcon.SetActive(true);
 		}
-		gameObject = this.soundBttGP.transform.Find("ON").gameObject;
-		gameObject2 = this.soundBttGP.transform.Find("OFF").gameObject;
+		onIcon = this.soundBttGP.transform.Find("ON").gameObject;
+		offIcon = this.soundBttGP.transform.Find("OFF").gameObject;
 		if (GameData.LoadSound())
 		{
-			gameObject.SetActive(true);
-			gameObject2.SetActive(false);
+			onIcon.SetActive(true);
+			offIcon.SetActive(false);
 		}
 		else
 		{
-			gameObject.SetActive(false);
-			gameObject2.SetActive(true);
+			onIcon.SetActive(false);
+			offIcon.SetActive(true);
 		}
 	}
 }
