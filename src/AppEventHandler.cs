@@ -55,7 +55,7 @@ public class AppEventHandler : MonoBehaviour {
 
     // Raised when a store transaction finishes, successfully or not
     public delegate void TransactionCompleteEventHandler(bool succeeded);
-    public event TransactionCompleteEventHandler OnTransactionFinished = delegate(bool a){ };
+    public event TransactionCompleteEventHandler OnTransactionFinished = delegate(bool succeeded){ };
 #endregion 
 
     //STATIC REFERENCES

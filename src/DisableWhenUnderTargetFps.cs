@@ -9,9 +9,9 @@ public class DisableWhenUnderTargetFps : MonoBehaviour {
     void OnEnable() {
         // The objects are hidden when the measured rate is below the target. With no
         // FrameRateController, they stay shown. The check runs only on enable.
-        bool activePropsIfTrueValue = FrameRateController.Instance != null && FrameRateController.Instance.CurrentFrameRate < targetFps;
+        bool isUnderTargetFps = FrameRateController.Instance != null && FrameRateController.Instance.CurrentFrameRate < targetFps;
 
         for (int i = 0; i < gameObjectsThatWillBeDisabled.Length; i++)
-            gameObjectsThatWillBeDisabled[i].SetActive(!activePropsIfTrueValue);
+            gameObjectsThatWillBeDisabled[i].SetActive(!isUnderTargetFps);
     }
 }

@@ -52,11 +52,11 @@ public class SocialRewardController : MonoBehaviour
 		}
 	}
 
-	private void checkPackageInstalled(string packageId, bool result)
+	private void checkPackageInstalled(string packageId, bool isInstalled)
 	{
 		foreach (string socialNetwork in socialNetworkDictionary.Keys)
 		{
-			if (socialNetworkDictionary[socialNetwork].PackageId == packageId && result)
+			if (socialNetworkDictionary[socialNetwork].PackageId == packageId && isInstalled)
 			{
 				socialNetworkDictionary[socialNetwork].PackageIsInstalled();
 			}

@@ -8,14 +8,14 @@ public class TunnelObj2 : MonoBehaviour {
     public float speed;
     public GameObject model;
 
-    private Vector3 posIni;
+    private Vector3 scaleIni;
 
     private bool isEnabled;
 
     public void Awake()
     {
         // This holds the local scale, not a position; Enable restores it on each reuse.
-        this.posIni = this.transform.localScale;
+        this.scaleIni = this.transform.localScale;
         this.isEnabled = false;
         this.model.SetActive(false);
     }
@@ -33,7 +33,7 @@ public class TunnelObj2 : MonoBehaviour {
         // it.
         if (Random.Range(0, 4) < 3)
         {
-            this.transform.localScale = posIni;
+            this.transform.localScale = scaleIni;
             this.isEnabled = true;
             this.model.SetActive(true);
         }
